@@ -1,0 +1,25 @@
+using System;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+using Autodesk.Revit.UI;
+using RalveZo.Common.Logging;
+using PropertyChanged;
+
+namespace RalveZo.Bento.UI
+{
+    public class BaseViewModel : INotifyPropertyChanged
+    {
+        public readonly Guid ViewModelGuid = Guid.NewGuid();
+
+        /// <summary>
+        /// The hash comes from a per-instance Guid, so two view models holding equal data still
+        /// hash differently. Equals stays reference-based.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return ViewModelGuid.ToString().GetHashCode();
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+    }
+}

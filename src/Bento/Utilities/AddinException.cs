@@ -1,0 +1,38 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace RalveZo.Bento.Utilities
+{
+    [Serializable]
+    public class AddinException : Exception
+    {
+        public AddinException() : base()
+        {
+        }
+
+        public AddinException(string message) : base(message)
+        {
+            Message = message;
+        }
+
+        /// <summary>
+        /// innerException must not be null, because its message is read here.
+        /// </summary>
+        public AddinException(string message, Exception innerException) : base(message, innerException)
+        {
+            Message = message;
+            InnerExceptionMessage = innerException.Message;
+        }
+
+        protected AddinException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+
+        /// <summary>
+        /// This is a getter-only override. The parameterless and serialization constructors never
+        /// set it, so Message returns null for those.
+        /// </summary>
+        public override string Message { get; }
+        public string InnerExceptionMessage { get; }
+    }
+}

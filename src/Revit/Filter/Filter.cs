@@ -1,0 +1,125 @@
+using Autodesk.Revit.DB;
+using RalveZo.Revit.Parameters;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using RalveZo.Common.Enums.FilterSort;
+
+namespace RalveZo.Revit.Filter
+{
+    [JsonObject]
+    public class Filter : IFilter
+    {
+        [JsonProperty]
+        // ReSharper disable once UnusedAutoPropertyAccessor.Local
+        private int categoryId { get; set; }
+        public int ParameterId { get; set; }
+        public FilterEvaluator FilterEvaluator { get; private set; }
+        public object ValueToFilterBy { get; set; }
+
+        [JsonConstructor]
+        private Filter()
+        {
+        }
+
+        /// <summary>
+        /// Needs a parameter with an owning element that has a category, because the category id is
+        /// stored beside the parameter id for a later lookup.
+        /// </summary>
+        internal Filter(Parameter parameterToFilterBy, FilterEvaluator filterEvaluator, object valueToFilterBy)
+        {
+            ParameterId = parameterToFilterBy.Id.IntegerValue;
+            categoryId = parameterToFilterBy.Element.Category.Id.IntegerValue;
+            FilterEvaluator = filterEvaluator;
+            ValueToFilterBy = valueToFilterBy;
+        }
+
+        public Parameter GetParameter(Document doc)
+        {
+            return ParameterUtil.GetParameterByCategoryAndId(doc, categoryId, ParameterId);
+        }
+
+        public IEnumerable<Element> FilterElements(IEnumerable<Element> elements)
+        {
+            IList<Element> filteredElements = new List<Element>();
+            var elemsToFilter = elements.ToList();
+            // With no elements the document is null and is passed to the lookup as is.
+            var eDoc = elemsToFilter.FirstOrDefault()?.Document;
+            var parameter = GetParameter(eDoc);
+            // Without a resolvable parameter or a filter value the result is empty rather than
+            // unfiltered.
+            if (parameter != null && ValueToFilterBy != null)
+            {
+                foreach (var e in elemsToFilter)
+                {
+                    if (EvaluateElement(e))
+                    {
+                        filteredElements.Add(e);
+                    }
+                }
+            }
+            return filteredElements;
+        }
+
+        public bool EvaluateElement(Element e)
+        {
+            // Null when the element lacks the parameter; the evaluation below then goes through p.
+            var parameter = e.Parameters.Cast<Parameter>().FirstOrDefault(p => p.Id.IntegerValue.Equals(ParameterId));
+            return EvaluateParameter(parameter);
+        }
+
+        private bool EvaluateParameter(Parameter p)
+        {
+            IComparable filterParamValue;
+            // The parameter is read with the accessor matching the type of the filter value, so
+            // the values compared have the same type. A bool or another type yields null, which
+            // never matches.
+            switch (ValueToFilterBy)
+            {
+                case int v:
+                    filterParamValue = p.AsInteger();
+                    break;
+                case double v:
+                    filterParamValue = p.AsDouble();
+                    break;
+                case string v:
+                    filterParamValue = p.AsString();
+                    break;
+                case ElementId v:
+                    // The parameter's id is turned into an int while the filter value stays an
+                    // ElementId, so Equals and CompareTo compare different types.
+                    filterParamValue = p.AsElementId().IntegerValue;
+                    break;
+                default:
+                    filterParamValue = null;
+                    break;
+            }
+            return EvaluateParameterValue(filterParamValue);
+        }
+
+        private bool EvaluateParameterValue(IComparable paramValueToEvaluate)
+        {
+            // A parameter with no value never matches, whichever evaluator is used.
+            if (paramValueToEvaluate == null) return false;
+
+            switch (FilterEvaluator)
+            {
+                case FilterEvaluator.Equals:
+                    return paramValueToEvaluate.Equals(ValueToFilterBy);
+                case FilterEvaluator.DoesNotEqual:
+                    return !paramValueToEvaluate.Equals(ValueToFilterBy);
+                case FilterEvaluator.Contains:
+                    return ValueToFilterBy is string stringValueToFilterBy && paramValueToEvaluate.ToString().Contains(stringValueToFilterBy);
+                case FilterEvaluator.GreaterThan:
+                    // Compares against exactly 1 and -1. A CompareTo that returns other positive
+                    // or negative numbers is not counted.
+                    return paramValueToEvaluate.CompareTo(ValueToFilterBy) == 1;
+                case FilterEvaluator.LesserThan:
+                    return paramValueToEvaluate.CompareTo(ValueToFilterBy) == -1;
+                default:
+                    return false;
+            }
+        }
+    }
+}

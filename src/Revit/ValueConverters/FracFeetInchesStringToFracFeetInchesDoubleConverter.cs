@@ -1,0 +1,43 @@
+using System;
+using System.Windows.Data;
+
+namespace RalveZo.Revit.ValueConverters
+{
+    /*
+        * valueConverter - ConvertBack()
+        * This module is to convert data from target to source.
+        *
+        * The IValueConverter interface provides two methods: 
+        * 1) Convert -> which converts value in source with format based on the conversion logic and target receives value
+        * 2) ConvertBack -> which convert value in target back to source.
+        * 
+        * Object targetType - use to restrict target control of only accepting value of this type. (eg. Text always expects value of type string)
+        * Object parameter - to pass additional parameter that can be used in conversion from source to target or vice versa
+        * object value - the actual value that will be propagated based on conversion.
+        */
+    [ValueConversion(typeof(double), typeof(string))]
+    public class FracFeetInchesStringToFracFeetInchesDoubleConverter : IValueConverter
+    {
+        /// <summary>
+        /// Shows a length in feet as feet and fractional inches for display.
+        /// </summary>
+        public object Convert(object value, Type targetType, object parameter,
+                              System.Globalization.CultureInfo culture)
+        {
+            // The accuracy passed is one sixteenth of an inch converted to feet, roughly 0.0052
+            // ft.
+            return UnitUtil.FormatFractionalFeetInches((double)value, (Common.Math.Math.InToFt(1.0 / 16.0)));
+        }
+
+        /// <summary>
+        /// Text that cannot be read becomes 0.0 instead of a binding error, so an invalid entry
+        /// silently sets the source to zero.
+        /// </summary>
+        public object ConvertBack(object value, Type targetType, object parameter,
+                                  System.Globalization.CultureInfo culture)
+        {
+            return UnitUtil.ParseFeetFromFracFeetInches(value?.ToString());
+        }
+
+    }
+}
