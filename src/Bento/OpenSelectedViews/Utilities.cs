@@ -1,4 +1,3 @@
-using RalveZo.Bento.Models;
 using RalveZo.Bento.OpenSelectedViews.Models;
 using RalveZo.Revit.CommandQueue;
 using System;
@@ -37,14 +36,11 @@ public class Utilities
         {
             Autodesk.Revit.DB.Element el = doc.GetElement(id);
 
-            foreach (var mycat in filteredCategories)
+            // Only Views of the Views, Schedules or Sheets categories are kept.
+            if (el is Autodesk.Revit.DB.View view && filteredCategories.Any(mycat => el.Category.Id == mycat.Id))
             {
-                // This continue only moves on to the next category in the inner loop, so every
-                // selected id is still added below. An element that is not a View is added as
-                // null.
-                if (el.Category.Id == mycat.Id) continue;
+                filteredView.Add(view);
             }
-            filteredView.Add(doc.GetElement(id) as Autodesk.Revit.DB.View);
         }
 
         return filteredView;

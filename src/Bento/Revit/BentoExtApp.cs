@@ -12,15 +12,12 @@ using MessageBox = System.Windows.MessageBox;
 using RibbonItem = RalveZo.Revit.Application.Ribbon.RibbonItem;
 using RibbonButton = RalveZo.Revit.Application.Ribbon.RibbonButton;
 using TextBox = System.Windows.Controls.TextBox;
-using RalveZo.Revit.Commands;
 using Autodesk.Revit.ApplicationServices;
 using System.Windows;
 using Microsoft.Win32;
 using System.Reflection;
 using RalveZo.Licensing.DotNet;
-using RalveZo.Licensing.DotNet.Models;
 using RalveZo.Bento.Utilities;
-using RalveZo.CSharpAnalytics;
 
 
 namespace RalveZo.Bento.Revit

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Autodesk.Revit.UI;
-using RalveZo.Common.Logging;
 using PropertyChanged;
 
 namespace RalveZo.Bento.UI
@@ -21,5 +20,13 @@ namespace RalveZo.Bento.UI
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// Raises PropertyChanged; called from a setter it names that property.
+        /// </summary>
+        protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
     }
 }

@@ -59,8 +59,11 @@ namespace RalveZo.Revit.Analytics
 
 		private void LoadAnalyticProperties(UIApplication uiApp)
 		{
-			RevitVersion = RevitVersion;
-			RevitVersionYear = RevitVersionYear;
+			if (uiApp != null)
+			{
+				RevitVersion = uiApp.Application.VersionBuild;
+				RevitVersionYear = uiApp.Application.VersionNumber;
+			}
 			CurrentUser = GetAnalyticsUser(uiApp);
 			Domain = GetDomainName();
 		}
@@ -120,7 +123,7 @@ namespace RalveZo.Revit.Analytics
 				AppName = a.AppName;
 				AppVersion = a.AppVersion;
 				ProgramVersion = a.RevitVersion;
-				ProgramVersionYear = a.RevitVersion;
+				ProgramVersionYear = a.RevitVersionYear;
 				User = a.CurrentUser;
 				Domain = a.Domain;
 				ECategory = category;

@@ -1,5 +1,6 @@
 using RalveZo.Bento.OpenSelectedViews.Models;
 using RalveZo.Bento.Revit;
+using RalveZo.Bento.UI;
 using RalveZo.Common.UI.Commands;
 using RalveZo.Revit.CommandQueue;
 using System;

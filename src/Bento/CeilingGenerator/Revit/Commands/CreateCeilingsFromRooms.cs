@@ -7,10 +7,8 @@ using RalveZo.Bento.CeilingGenerator.UI.ViewModels;
 using RalveZo.Bento.Revit;
 
 using RalveZo.RevitTools.CeilingGen.UI.Views;
-using RalveZo.Bento.Revit.UI;
 using System.Windows;
 using RalveZo.Revit.UI;
-using RalveZo.Bento.Revit.Utilities;
 using RalveZo.Revit;
 using Element = Autodesk.Revit.DB.Element;
 using System;

@@ -91,9 +91,8 @@ namespace RalveZo.Bento.CeilingGenerator.UI.ViewModels
                 if (string.Equals(searchText, value)) return;
                 searchText = value;
                 OnPropertyChanged(nameof(SearchText));
-                // Each change adds another filter handler, but the view is not refreshed here, so
-                // new text may not show until the view refreshes.
-                UpdateFilteredRoomList(FilteredRooms, SearchText);
+                // The one filter reads SearchText, so refreshing the view applies the new text.
+                FilteredRooms.View.Refresh();
             }
         }
 
@@ -136,20 +135,20 @@ namespace RalveZo.Bento.CeilingGenerator.UI.ViewModels
             // The source must be set before the filter is attached, since the filter works on the
             // view over this list.
             FilteredRooms.Source = Rooms;
-            UpdateFilteredRoomList(FilteredRooms, SearchText);
+            UpdateFilteredRoomList(FilteredRooms);
             // The command parameter is expected to be the list of selected grid items; it is cast
             // to IList and each item to RoomWrapper.
             GetSelectedRoomsAndCloseCommand = new RelayCommand(selectedRooms => GetSelectedRoomsAndClose(selectedRooms));
             LaunchEvolveWebsiteCommand = new RelayCommand(selectedRooms => LaunchEvolveWebsite());
         }
 
-        private void UpdateFilteredRoomList(CollectionViewSource filteredRoomList, string filterText)
+        private void UpdateFilteredRoomList(CollectionViewSource filteredRoomList)
         {
-            // Handlers stack on each call; WPF accepts an item only when every handler accepts it,
-            // so all texts typed so far must match.
+            // Attached once; the handler reads the current SearchText each time the view refreshes.
             FilteredRooms.Filter += (s, e) =>
             {
                 RoomWrapper roomWrapper = e.Item as RoomWrapper;
+                string filterText = SearchText;
                 // Case-insensitive substring match on the room name; null or empty text lets every
                 // room through. For example "Off" matches "Main Office". A room with no name would
                 // throw here.

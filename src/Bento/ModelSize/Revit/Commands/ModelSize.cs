@@ -15,6 +15,16 @@ public class ModelSize : BentoRevitCommand
     public override string IconPath => "RalveZo.Bento.Resources.ModelSize_32px.png";
 
     /// <summary>
+    /// Shows the active document's title and size in a dialog owned by Revit's main window.
+    /// </summary>
+    public override void ExecuteWithAuth()
+    {
+        UIApplication uiApp = BentoExtApp.RevitState.UiApp;
+        Document doc = uiApp.ActiveUIDocument.Document;
+        new ModelSizeView(uiApp.MainWindowHandle, doc.Title, GetModelSize(doc)).ShowDialog();
+    }
+
+    /// <summary>
     /// Get the size of the file at the provided documentFilePath
     /// </summary>
     /// <param name="doc"></param>

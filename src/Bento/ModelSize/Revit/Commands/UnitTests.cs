@@ -46,9 +46,7 @@ public class UnitTests : EvolveRevitCommand
     {
         string testName = "ModelSize_LocalWorkshared";
         double expected = 18.58;
-        // This opens the same non-workshared file as the previous test, so both tests measure one
-        // file and expect the same value.
-        double actual = ModelSize.GetModelSize(Doc.Application.OpenDocumentFile(localNonWorksharedModel));
+        double actual = ModelSize.GetModelSize(Doc.Application.OpenDocumentFile(localWorksharedModel));
         Assert.AreDoublesAlmostEqual(testName, expected, actual, 0.01);
     }
 

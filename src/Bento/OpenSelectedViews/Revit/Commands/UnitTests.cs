@@ -2,11 +2,9 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using RalveZo.Bento.Revit;
-using RalveZo.CshPortal.Models;
 using RalveZo.Revit.Application;
 using RalveZo.Revit.CommandQueue;
 using RalveZo.RevitTestKit;
-using RalveZo.RevitTestKit.Attributes.TestMethod;
 using System.Collections.Generic;
 
 namespace RalveZo.Bento.OpenSelectedViews.Revit.Commands

@@ -383,7 +383,7 @@ namespace RalveZo.Bento.RenumberViews.Revit.Commands
                 // The renumbering writes to the model, so it runs inside an open transaction;
                 // without Start the parameter writes would throw, and without Commit the new
                 // values would be rolled back before they are read below.
-                StaticRefs.updateDetailNumberRecursive(Doc, t3, sheet, parameter: "3"); // ISO nested 3 times
+                StaticRefs.updateDetailNumberRecursive(Doc, t3, sheet, newDetailNumberString: "3"); // ISO nested 3 times
                 t.Commit();
             }
 
@@ -439,7 +439,7 @@ namespace RalveZo.Bento.RenumberViews.Revit.Commands
             using (var t = new Autodesk.Revit.DB.Transaction(Doc))
             {
                 t.Start("Test View Renumbering");
-                StaticRefs.updateDetailNumberRecursive(Doc, t1, sheet, parameter: "A");
+                StaticRefs.updateDetailNumberRecursive(Doc, t1, sheet, newDetailNumberString: "A");
                 t.Commit();
             }
 
@@ -478,7 +478,7 @@ namespace RalveZo.Bento.RenumberViews.Revit.Commands
             using (var t = new Autodesk.Revit.DB.Transaction(Doc))
             {
                 t.Start("Test View Renumbering");
-                StaticRefs.updateDetailNumberRecursive(Doc, t1, sheet, parameter: "y");
+                StaticRefs.updateDetailNumberRecursive(Doc, t1, sheet, newDetailNumberString: "y");
                 t.Commit();
             }
 
@@ -517,7 +517,7 @@ namespace RalveZo.Bento.RenumberViews.Revit.Commands
             using (var t = new Autodesk.Revit.DB.Transaction(Doc))
             {
                 t.Start("Test View Renumbering");
-                StaticRefs.updateDetailNumberRecursive(Doc, t1, sheet, parameter: "A-008");
+                StaticRefs.updateDetailNumberRecursive(Doc, t1, sheet, newDetailNumberString: "A-008");
                 t.Commit();
             }
 

@@ -78,10 +78,10 @@ namespace RalveZo.Bento.RenumberViews.Revit.Commands {
                 }else
                 {
                     // If picking is cancelled early, this list can hold fewer views than are on
-                    // the sheet, and the unpicked views are not renumbered.
+                    // the sheet; the picked views are then renumbered one by one below.
                     viewsToRenumberInOrder = getUserSelectedViewRenumberingOrder(uidoc, viewsOnSheetToRenumber, sheetToRenumber);
                 }
-                if (viewsOnSheetToRenumber.Count == viewsOnSheetToRenumber.Count())
+                if (viewsToRenumberInOrder.Count == viewsOnSheetToRenumber.Count)
                 {
                     StaticRefs.updateAllDetailNumbersIncrimentally(doc, viewsToRenumberInOrder, newStartingDetailNumber);
                 }else
@@ -90,6 +90,7 @@ namespace RalveZo.Bento.RenumberViews.Revit.Commands {
                     foreach (View viewToRenumber in viewsToRenumberInOrder)
                     {
                         StaticRefs.updateDetailNumberRecursive(doc, viewToRenumber, sheetToRenumber, newDetailNumber);
+                        newDetailNumber = StringUtil.IncrementAlphanumString(newDetailNumber);
                     }
                 }                
             }

@@ -4,7 +4,7 @@ using RalveZo.Bento.CeilingGenerator.UI.ViewModels;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Interop;
-using RalveZo.Bento.Revit.BentoExtApp;
+using static RalveZo.Bento.Revit.BentoExtApp;
 
 namespace RalveZo.RevitTools.CeilingGen.UI.Views
 {

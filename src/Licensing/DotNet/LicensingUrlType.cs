@@ -1,0 +1,12 @@
+namespace RalveZo.Licensing.DotNet
+{
+    /// <summary>
+    /// Selects which of a LicensingUrl's addresses is used.
+    /// </summary>
+    public enum LicensingUrlType
+    {
+        ProductionUrls,
+        LiveTestUrls,
+        LocalHostUrls
+    }
+}

@@ -1,0 +1,7 @@
+namespace RalveZo.Licensing.DotNet.Services
+{
+    public enum SessionAnalyticsEventType
+    {
+        SessionStart
+    }
+}

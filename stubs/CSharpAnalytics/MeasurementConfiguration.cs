@@ -1,0 +1,18 @@
+// Stand-in for CSharpAnalytics' MeasurementConfiguration: the account and application a measurement reports for.
+namespace CSharpAnalytics
+{
+    public class MeasurementConfiguration
+    {
+        public MeasurementConfiguration(string accountId, string applicationName, string applicationVersion)
+        {
+            AccountId = accountId;
+            ApplicationName = applicationName;
+            ApplicationVersion = applicationVersion;
+        }
+
+        public string AccountId { get; }
+        public string ApplicationName { get; }
+        public string ApplicationVersion { get; }
+        public bool AnonymizeIp { get; set; }
+    }
+}
