@@ -91,7 +91,7 @@ namespace RalveZo.Revit
         /// An unbound or unplaced room has no perimeter value, so HasValue separates bounded rooms
         /// from the rest.
         /// </summary>
-        public static bool IsBound(Room rm)
+        public static bool IsBound(this Room rm)
         {
             return rm.get_Parameter(BuiltInParameter.ROOM_PERIMETER).HasValue;
         }

@@ -72,21 +72,17 @@ namespace RalveZo.Revit
             return 0.0;
         }
 
-        /// <summary>
-        /// fvo is built but the TryParse call below does not receive it, so parsing uses the unit
-        /// set's defaults.
-        /// </summary>
         public static double ParseFeetFromFracFeetInches(string size, double precision = (1 / 16.0))
         {
             // setup the options
-            FormatValueOptions fvo = new FormatValueOptions();
-            FormatOptions fo = fvo.GetFormatOptions();
+            ValueParsingOptions vpo = new ValueParsingOptions();
+            FormatOptions fo = vpo.GetFormatOptions();
             fo.UseDefault = false;
             fo.Accuracy = precision;
             fo.SetUnitTypeId(UnitTypeId.FeetFractionalInches);
-            fvo.SetFormatOptions(fo);
+            vpo.SetFormatOptions(fo);
 
-            if (UnitFormatUtils.TryParse(imperialUnits, SpecTypeId.Length, size, out double val))
+            if (UnitFormatUtils.TryParse(imperialUnits, SpecTypeId.Length, size, vpo, out double val))
             {
                 return val;
             }

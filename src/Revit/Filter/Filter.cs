@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RalveZo.Common.Enums.FilterSort;
+using RalveZo.Common.Structs;
 
 namespace RalveZo.Revit.Filter
 {
@@ -72,9 +73,10 @@ namespace RalveZo.Revit.Filter
         private bool EvaluateParameter(Parameter p)
         {
             IComparable filterParamValue;
+            object filterValue = ValueToFilterBy;
             // The parameter is read with the accessor matching the type of the filter value, so
-            // the values compared have the same type. A bool or another type yields null, which
-            // never matches.
+            // the values compared have the same type: ids as integers, Yes/No as bool. Another
+            // type yields null, which never matches.
             switch (ValueToFilterBy)
             {
                 case int v:
@@ -87,18 +89,24 @@ namespace RalveZo.Revit.Filter
                     filterParamValue = p.AsString();
                     break;
                 case ElementId v:
-                    // The parameter's id is turned into an int while the filter value stays an
-                    // ElementId, so Equals and CompareTo compare different types.
                     filterParamValue = p.AsElementId().IntegerValue;
+                    filterValue = v.IntegerValue;
+                    break;
+                case EvolveElementId v:
+                    filterParamValue = p.AsElementId().IntegerValue;
+                    filterValue = v.IntegerValue;
+                    break;
+                case bool v:
+                    filterParamValue = p.AsInteger() == 1;
                     break;
                 default:
                     filterParamValue = null;
                     break;
             }
-            return EvaluateParameterValue(filterParamValue);
+            return EvaluateParameterValue(filterParamValue, filterValue);
         }
 
-        private bool EvaluateParameterValue(IComparable paramValueToEvaluate)
+        private bool EvaluateParameterValue(IComparable paramValueToEvaluate, object filterValue)
         {
             // A parameter with no value never matches, whichever evaluator is used.
             if (paramValueToEvaluate == null) return false;
@@ -106,17 +114,17 @@ namespace RalveZo.Revit.Filter
             switch (FilterEvaluator)
             {
                 case FilterEvaluator.Equals:
-                    return paramValueToEvaluate.Equals(ValueToFilterBy);
+                    return paramValueToEvaluate.Equals(filterValue);
                 case FilterEvaluator.DoesNotEqual:
-                    return !paramValueToEvaluate.Equals(ValueToFilterBy);
+                    return !paramValueToEvaluate.Equals(filterValue);
                 case FilterEvaluator.Contains:
-                    return ValueToFilterBy is string stringValueToFilterBy && paramValueToEvaluate.ToString().Contains(stringValueToFilterBy);
+                    return filterValue is string stringValueToFilterBy && paramValueToEvaluate.ToString().Contains(stringValueToFilterBy);
                 case FilterEvaluator.GreaterThan:
                     // Compares against exactly 1 and -1. A CompareTo that returns other positive
                     // or negative numbers is not counted.
-                    return paramValueToEvaluate.CompareTo(ValueToFilterBy) == 1;
+                    return paramValueToEvaluate.CompareTo(filterValue) == 1;
                 case FilterEvaluator.LesserThan:
-                    return paramValueToEvaluate.CompareTo(ValueToFilterBy) == -1;
+                    return paramValueToEvaluate.CompareTo(filterValue) == -1;
                 default:
                     return false;
             }

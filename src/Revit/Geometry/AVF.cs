@@ -14,7 +14,7 @@ namespace RalveZo.Revit.Geometry
         /// Cached id of the registered result schema; -1 means none is registered and a new one
         /// must be created.
         /// </summary>
-        public static int schemaId;
+        public static int schemaId = -1;
 
         public static void PaintGeometryAVF(Document doc, object geometry, double value)
         {

@@ -217,7 +217,7 @@ namespace RalveZo.Revit.Geometry
         /// </summary>
         /// <param name="allCurves"></param>
         /// <returns></returns>
-        public static CurveLoop JoinAdjacentLinesInCurves(IList<Curve> allCurves)
+        public static CurveLoop JoinAdjacentLinesInCurves(this IList<Curve> allCurves)
         {
             IList<Curve> finalCurves = new List<Curve>();
 

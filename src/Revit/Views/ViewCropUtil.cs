@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using RalveZo.Common.Math;
+using RalveZo.Revit.Elements;
 using RalveZo.Revit.UI;
 using System;
 using System.Collections.Generic;

@@ -31,17 +31,16 @@ namespace RalveZo.Revit.Application.Ribbon
 				AvailabilityClassName = typeof(ZeroDocStateAvailability).FullName
 			};
 
-			var iconPath = new T().IconPath;
-			if (iconPath != null)
+			// Where WPF cannot load (Mono), neither can WPF imaging nor a command class holding a WPF
+			// type; the button then has no image.
+			try
 			{
-				// WPF imaging is missing where WPF cannot load (Mono); the button then has no image.
-				try
-				{
+				var iconPath = new T().IconPath;
+				if (iconPath != null)
 					SetLargeImage(data, iconPath);
-				}
-				catch (Exception)
-				{
-				}
+			}
+			catch (Exception)
+			{
 			}
 
 			return data;

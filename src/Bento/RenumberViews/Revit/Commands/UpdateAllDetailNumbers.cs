@@ -87,10 +87,15 @@ namespace RalveZo.Bento.RenumberViews.Revit.Commands {
                 }else
                 {
                     string newDetailNumber = newStartingDetailNumber;
-                    foreach (View viewToRenumber in viewsToRenumberInOrder)
+                    using (Transaction t = new Transaction(doc))
                     {
-                        StaticRefs.updateDetailNumberRecursive(doc, viewToRenumber, sheetToRenumber, newDetailNumber);
-                        newDetailNumber = StringUtil.IncrementAlphanumString(newDetailNumber);
+                        t.Start("Update Detail Numbers");
+                        foreach (View viewToRenumber in viewsToRenumberInOrder)
+                        {
+                            StaticRefs.updateDetailNumberRecursive(doc, viewToRenumber, sheetToRenumber, newDetailNumber);
+                            newDetailNumber = StringUtil.IncrementAlphanumString(newDetailNumber);
+                        }
+                        t.Commit();
                     }
                 }                
             }
