@@ -27,9 +27,7 @@ namespace Autodesk.Windows
 
     public class RibbonTab
     {
-        internal RibbonTab(string title) { Title = title; Id = title; Name = title; }
+        internal RibbonTab(string title) { Title = title; }
         public string Title { get; }
-        public string Id { get; }
-        public string Name { get; }
     }
 }

@@ -24,17 +24,14 @@ namespace Autodesk.Revit.DB
 
         public FilteredElementCollector OfClass(Type type) => Where(type.IsInstanceOfType);
         public FilteredElementCollector OfCategory(BuiltInCategory category) => Where(e => e.category == category);
-        public FilteredElementCollector OfCategoryId(ElementId categoryId) => Where(e => (int)e.category == categoryId.IntegerValue);
         public FilteredElementCollector WherePasses(ElementFilter filter) => Where(filter.PassesFilter);
         public FilteredElementCollector WhereElementIsElementType() => Where(e => e is ElementType);
         public FilteredElementCollector WhereElementIsNotElementType() => Where(e => !(e is ElementType));
-        public FilteredElementCollector Excluding(ICollection<ElementId> idsToExclude) => Where(e => !idsToExclude.Contains(e.Id));
 
         public IList<Element> ToElements() => this.ToList();
         public ICollection<ElementId> ToElementIds() => this.Select(e => e.Id).ToList();
         public Element FirstElement() => this.FirstOrDefault();
         public ElementId FirstElementId() => FirstElement()?.Id ?? ElementId.InvalidElementId;
-        public int GetElementCount() => this.Count();
 
         public IEnumerator<Element> GetEnumerator() => document.Elements.Where(e => tests.All(t => t(e))).GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -43,7 +40,6 @@ namespace Autodesk.Revit.DB
     public abstract class ElementFilter
     {
         public abstract bool PassesFilter(Element element);
-        public bool PassesFilter(Document document, ElementId elementId) => PassesFilter(document.GetElement(elementId));
     }
 
     public class ElementCategoryFilter : ElementFilter
@@ -54,27 +50,12 @@ namespace Autodesk.Revit.DB
         public override bool PassesFilter(Element element) => (element.category == category) != inverted;
     }
 
-    public class ElementClassFilter : ElementFilter
-    {
-        private readonly Type type;
-        public ElementClassFilter(Type type) { this.type = type; }
-        public override bool PassesFilter(Element element) => type.IsInstanceOfType(element);
-    }
-
     public class LogicalOrFilter : ElementFilter
     {
         private readonly List<ElementFilter> filters;
         public LogicalOrFilter(ElementFilter filter1, ElementFilter filter2) { filters = new List<ElementFilter> { filter1, filter2 }; }
         public LogicalOrFilter(IList<ElementFilter> filters) { this.filters = filters.ToList(); }
         public override bool PassesFilter(Element element) => filters.Any(f => f.PassesFilter(element));
-    }
-
-    public class LogicalAndFilter : ElementFilter
-    {
-        private readonly List<ElementFilter> filters;
-        public LogicalAndFilter(ElementFilter filter1, ElementFilter filter2) { filters = new List<ElementFilter> { filter1, filter2 }; }
-        public LogicalAndFilter(IList<ElementFilter> filters) { this.filters = filters.ToList(); }
-        public override bool PassesFilter(Element element) => filters.All(f => f.PassesFilter(element));
     }
 
     public class CurveElementFilter : ElementFilter
@@ -90,7 +71,6 @@ namespace Autodesk.Revit.DB
         private readonly Outline outline;
         private readonly double tolerance;
         public BoundingBoxIntersectsFilter(Outline outline, double tolerance = 0) { this.outline = outline; this.tolerance = tolerance; }
-        public BoundingBoxIntersectsFilter(Outline outline, bool inverted) : this(outline, 0) { }
 
         public override bool PassesFilter(Element element)
         {
@@ -125,8 +105,6 @@ namespace Autodesk.Revit.DB
     }
 
     public class FilterNumericEquals : FilterNumericRuleEvaluator { internal override bool Holds(int c) => c == 0; }
-    public class FilterNumericGreater : FilterNumericRuleEvaluator { internal override bool Holds(int c) => c > 0; }
-    public class FilterNumericLess : FilterNumericRuleEvaluator { internal override bool Holds(int c) => c < 0; }
 
     public abstract class FilterStringRuleEvaluator
     {

@@ -47,7 +47,6 @@ namespace Autodesk.Revit.DB
         public bool IsFamilyDocument { get; }
         public FamilyManager FamilyManager { get; }
         public bool IsModifiable => openTransaction != null;
-        public bool IsReadOnly => false;
 
         public bool IsWorkshared => centralPath != null;
         public bool IsModelInCloud => cloudPath != null;
@@ -196,7 +195,6 @@ namespace Autodesk.Revit.DB
     {
         internal ModelPath(string userVisiblePath) { UserVisiblePath = userVisiblePath; }
         internal string UserVisiblePath { get; }
-        public bool Empty => string.IsNullOrEmpty(UserVisiblePath);
     }
 
     public class CloudModelPath : ModelPath
@@ -218,7 +216,6 @@ namespace Autodesk.Revit.DB
         private readonly ModelPath path;
         public ExternalFileReference(ModelPath absolutePath) { path = absolutePath; }
         public ModelPath GetAbsolutePath() => path;
-        public ModelPath GetPath() => path;
     }
 
     public enum ElementTypeGroup { ViewportType, WallType, CeilingType, FilledRegionType, TextNoteType, DimensionType }
@@ -275,8 +272,6 @@ namespace Autodesk.Revit.DB
 
         public TransactionStatus GetStatus() => status;
         public bool HasStarted() => status == TransactionStatus.Started;
-        public bool HasEnded() => status == TransactionStatus.Committed || status == TransactionStatus.RolledBack;
-
         public FailureHandlingOptions GetFailureHandlingOptions() => failureOptions.Copy();
         public void SetFailureHandlingOptions(FailureHandlingOptions options) => failureOptions = options.Copy();
 
@@ -304,12 +299,9 @@ namespace Autodesk.Revit.DB
         private int mark;
         private TransactionStatus status = TransactionStatus.Uninitialized;
 
-        public TransactionGroup(Document document) : this(document, null) { }
-        public TransactionGroup(Document document, string name) { this.document = document ?? throw new ArgumentNullException(nameof(document)); Name = name; }
+        public TransactionGroup(Document document) { this.document = document ?? throw new ArgumentNullException(nameof(document)); }
 
         public string Name { get; private set; }
-
-        public TransactionStatus Start() => Start(Name);
 
         public TransactionStatus Start(string name)
         {
@@ -343,8 +335,6 @@ namespace Autodesk.Revit.DB
 
         public TransactionStatus GetStatus() => status;
         public bool HasStarted() => status == TransactionStatus.Started;
-        public bool HasEnded() => status == TransactionStatus.Committed || status == TransactionStatus.RolledBack;
-
         public void Dispose()
         {
             if (status == TransactionStatus.Started && document.openTransaction == null && document.openGroups.LastOrDefault() == this) RollBack();
@@ -367,8 +357,6 @@ namespace Autodesk.Revit.DB
         internal FailureHandlingOptions Copy() => (FailureHandlingOptions)MemberwiseClone();
         public FailureHandlingOptions SetClearAfterRollback(bool clearAfterRollback) { ClearAfterRollback = clearAfterRollback; return this; }
         public FailureHandlingOptions SetFailuresPreprocessor(IFailuresPreprocessor preprocessor) { Preprocessor = preprocessor; return this; }
-        public IFailuresPreprocessor GetFailuresPreprocessor() => Preprocessor;
-        public bool GetClearAfterRollback() => ClearAfterRollback;
     }
 
     public class FailureMessageAccessor
@@ -387,7 +375,7 @@ namespace Autodesk.Revit.DB
         public string GetDescriptionText() => description;
         public FailureSeverity GetSeverity() => severity;
         public bool HasResolutions() => resolutions.Count > 0;
-        public bool HasResolutionOfType(FailureResolutionType type) => resolutions.Contains(type);
+        internal bool HasResolutionOfType(FailureResolutionType type) => resolutions.Contains(type);
         public FailureResolutionType GetCurrentResolutionType() => current;
 
         public void SetCurrentResolutionType(FailureResolutionType resolutionType)

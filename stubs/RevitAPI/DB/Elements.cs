@@ -31,7 +31,6 @@ namespace Autodesk.Revit.DB
     {
         public ForgeTypeId(string typeId) { TypeId = typeId ?? ""; }
         public string TypeId { get; }
-        public bool Empty() => TypeId.Length == 0;
         public static bool operator ==(ForgeTypeId a, ForgeTypeId b) => ReferenceEquals(a, b) || (a is object && b is object && a.TypeId == b.TypeId);
         public static bool operator !=(ForgeTypeId a, ForgeTypeId b) => !(a == b);
         public override bool Equals(object obj) => obj is ForgeTypeId f && f.TypeId == TypeId;
@@ -42,7 +41,6 @@ namespace Autodesk.Revit.DB
     public static class SpecTypeId
     {
         public static ForgeTypeId Length { get; } = new ForgeTypeId("autodesk.spec.aec:length");
-        public static ForgeTypeId Number { get; } = new ForgeTypeId("autodesk.spec:number");
 
         public static class Boolean
         {
@@ -102,7 +100,6 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Parameter> items;
         internal ParameterSet(IEnumerable<Parameter> items) { this.items = items.ToList(); }
-        public int Size => items.Count;
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
@@ -111,7 +108,6 @@ namespace Autodesk.Revit.DB
         private readonly List<Parameter> items;
         internal ParameterMap(IEnumerable<Parameter> items) { this.items = items.ToList(); }
         public Parameter this[string name] => items.FirstOrDefault(p => p.Definition.Name == name) ?? throw new KeyNotFoundException("No parameter named '" + name + "'.");
-        public bool Contains(string name) => items.Any(p => p.Definition.Name == name);
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
@@ -157,7 +153,6 @@ namespace Autodesk.Revit.DB
         public Document Document { get; }
         public ElementId Id { get; internal set; }
         public string UniqueId => Document.UniqueIdOf(Id);
-        public bool IsValidObject => Document.GetElement(Id) == this;
 
         public virtual string Name
         {
@@ -315,7 +310,6 @@ namespace Autodesk.Revit.DB
         }
 
         public Category get_Item(BuiltInCategory category) => items.TryGetValue(category, out var c) ? c : null;
-        public int Size => items.Count;
         public IEnumerator GetEnumerator() => items.Values.GetEnumerator();
     }
 
@@ -330,17 +324,10 @@ namespace Autodesk.Revit.DB
         private readonly List<Element> items = new List<Element>();
         public bool Insert(Element element) { if (items.Contains(element)) return false; items.Add(element); return true; }
         public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
-    public class CategorySet : IEnumerable
-    {
-        private readonly List<Category> items = new List<Category>();
-        public bool Insert(Category category) { if (items.Contains(category)) return false; items.Add(category); return true; }
-        public int Size => items.Count;
-        public IEnumerator GetEnumerator() => items.GetEnumerator();
-    }
+    public class CategorySet { }
 
     public enum BuiltInCategory
     {
@@ -373,10 +360,10 @@ namespace Autodesk.Revit.DB
         INVALID = -1,
         ID_PARAM = -1002100,
         VIEW_NAME = -1005000, VIEWPORT_DETAIL_NUMBER, VIEWER_DETAIL_NUMBER, VIEW_DETAIL_NUMBER, VIEWPORT_SHEET_NUMBER, SHEET_NUMBER,
-        SHEET_NAME, VIEWER_VOLUME_OF_INTEREST_CROP, VIEWER_ANNOTATION_CROP_ACTIVE, VIEWER_CROP_REGION_VISIBLE, VIEW_POINT_CLOUD_APP_VISIBILITY,
+        VIEWER_VOLUME_OF_INTEREST_CROP, VIEWER_ANNOTATION_CROP_ACTIVE, VIEWER_CROP_REGION_VISIBLE, VIEW_POINT_CLOUD_APP_VISIBILITY,
         VIEWPORT_ATTR_SHOW_LABEL, VIEWPORT_ATTR_LABEL_TAG, VIEWPORT_ATTR_SHOW_EXTENSION_LINE, ROOM_NAME, ROOM_NUMBER, ROOM_LEVEL_ID,
-        ROOM_PERIMETER, ROOM_AREA, CEILING_HEIGHTABOVELEVEL_PARAM, DATUM_TEXT, MATERIAL_NAME, SYMBOL_NAME_PARAM, SYMBOL_FAMILY_NAME_PARAM,
-        HOST_ID_PARAM, CURVE_IS_DETAIL, DETAIL_LINE_MULTILINE_ALIGNMENT, WALL_BASE_OFFSET, WALL_USER_HEIGHT_PARAM, LEVEL_ELEV,
+        ROOM_PERIMETER, CEILING_HEIGHTABOVELEVEL_PARAM, DATUM_TEXT, MATERIAL_NAME, SYMBOL_NAME_PARAM, SYMBOL_FAMILY_NAME_PARAM,
+        HOST_ID_PARAM, CURVE_IS_DETAIL, DETAIL_LINE_MULTILINE_ALIGNMENT, WALL_BASE_OFFSET, WALL_USER_HEIGHT_PARAM,
     }
 
     internal static class BuiltInParameters
@@ -386,14 +373,14 @@ namespace Autodesk.Revit.DB
             { BuiltInParameter.ID_PARAM, "Id" }, { BuiltInParameter.VIEW_NAME, "View Name" },
             { BuiltInParameter.VIEWPORT_DETAIL_NUMBER, "Detail Number" }, { BuiltInParameter.VIEWER_DETAIL_NUMBER, "Detail Number" },
             { BuiltInParameter.VIEW_DETAIL_NUMBER, "Detail Number" }, { BuiltInParameter.VIEWPORT_SHEET_NUMBER, "Sheet Number" },
-            { BuiltInParameter.SHEET_NUMBER, "Sheet Number" }, { BuiltInParameter.SHEET_NAME, "Sheet Name" },
+            { BuiltInParameter.SHEET_NUMBER, "Sheet Number" },
             { BuiltInParameter.VIEWER_VOLUME_OF_INTEREST_CROP, "Scope Box" }, { BuiltInParameter.VIEWER_ANNOTATION_CROP_ACTIVE, "Annotation Crop" },
             { BuiltInParameter.VIEWER_CROP_REGION_VISIBLE, "Crop Region Visible" }, { BuiltInParameter.ROOM_NAME, "Name" },
             { BuiltInParameter.ROOM_NUMBER, "Number" }, { BuiltInParameter.ROOM_LEVEL_ID, "Level" }, { BuiltInParameter.ROOM_PERIMETER, "Perimeter" },
-            { BuiltInParameter.ROOM_AREA, "Area" }, { BuiltInParameter.CEILING_HEIGHTABOVELEVEL_PARAM, "Height Offset From Level" },
+            { BuiltInParameter.CEILING_HEIGHTABOVELEVEL_PARAM, "Height Offset From Level" },
             { BuiltInParameter.DATUM_TEXT, "Name" }, { BuiltInParameter.MATERIAL_NAME, "Name" }, { BuiltInParameter.SYMBOL_NAME_PARAM, "Type Name" },
             { BuiltInParameter.SYMBOL_FAMILY_NAME_PARAM, "Family Name" }, { BuiltInParameter.WALL_BASE_OFFSET, "Base Offset" },
-            { BuiltInParameter.WALL_USER_HEIGHT_PARAM, "Unconnected Height" }, { BuiltInParameter.LEVEL_ELEV, "Elevation" },
+            { BuiltInParameter.WALL_USER_HEIGHT_PARAM, "Unconnected Height" },
         };
 
         public static string NameOf(BuiltInParameter p) => names.TryGetValue(p, out var n) ? n : p.ToString();

@@ -17,7 +17,6 @@ namespace Autodesk.Revit.DB
         public double X { get; }
         public double Y { get; }
         public double Z { get; }
-        public double this[int index] => index == 0 ? X : index == 1 ? Y : index == 2 ? Z : throw new ArgumentOutOfRangeException(nameof(index));
 
         public static XYZ Zero { get; } = new XYZ(0, 0, 0);
         public static XYZ BasisX { get; } = new XYZ(1, 0, 0);
@@ -31,8 +30,6 @@ namespace Autodesk.Revit.DB
         public static XYZ operator *(XYZ left, double value) => left.Multiply(value);
         public static XYZ operator /(XYZ left, double value) => left.Divide(value);
 
-        public XYZ Add(XYZ source) => this + source;
-        public XYZ Subtract(XYZ source) => this - source;
         public XYZ Multiply(double value) => new XYZ(X * value, Y * value, Z * value);
         public XYZ Divide(double value) => new XYZ(X / value, Y / value, Z / value);
         public XYZ Negate() => -this;
@@ -41,7 +38,6 @@ namespace Autodesk.Revit.DB
         public XYZ CrossProduct(XYZ source) => new XYZ(Y * source.Z - Z * source.Y, Z * source.X - X * source.Z, X * source.Y - Y * source.X);
         public double DistanceTo(XYZ source) => (this - source).GetLength();
         public bool IsZeroLength() => GetLength() < Tolerance;
-        public bool IsUnitLength() => Math.Abs(GetLength() - 1) < Tolerance;
         public XYZ Normalize() { var l = GetLength(); return l < Tolerance ? Zero : Divide(l); }
         public bool IsAlmostEqualTo(XYZ source) => IsAlmostEqualTo(source, 1e-9);
         public bool IsAlmostEqualTo(XYZ source, double tolerance) => DistanceTo(source) <= tolerance;
@@ -71,10 +67,6 @@ namespace Autodesk.Revit.DB
         public UV(double u, double v) { U = u; V = v; }
         public double U { get; }
         public double V { get; }
-        public static UV operator +(UV a, UV b) => new UV(a.U + b.U, a.V + b.V);
-        public static UV operator -(UV a, UV b) => new UV(a.U - b.U, a.V - b.V);
-        public static UV operator *(UV a, double d) => new UV(a.U * d, a.V * d);
-        public double DistanceTo(UV source) => Math.Sqrt((U - source.U) * (U - source.U) + (V - source.V) * (V - source.V));
         public override string ToString() => "(" + U.ToString("0.000000000") + ", " + V.ToString("0.000000000") + ")";
     }
 
@@ -91,9 +83,6 @@ namespace Autodesk.Revit.DB
         public static Transform Identity => new Transform();
         public static Transform CreateTranslation(XYZ vector) => new Transform { Origin = vector };
 
-        /// <summary>Rotation by <paramref name="angle"/> about an axis through the origin.</summary>
-        public static Transform CreateRotation(XYZ axis, double angle) => CreateRotationAtPoint(axis, angle, XYZ.Zero);
-
         public static Transform CreateRotationAtPoint(XYZ axis, double angle, XYZ origin)
         {
             var k = axis.Normalize();
@@ -106,9 +95,6 @@ namespace Autodesk.Revit.DB
         public XYZ OfPoint(XYZ point) => Origin + OfVector(point);
         public XYZ OfVector(XYZ vec) => BasisX * vec.X + BasisY * vec.Y + BasisZ * vec.Z;
         public bool IsIdentity => Origin.IsZeroLength() && BasisX.IsAlmostEqualTo(XYZ.BasisX) && BasisY.IsAlmostEqualTo(XYZ.BasisY) && BasisZ.IsAlmostEqualTo(XYZ.BasisZ);
-
-        public Transform Multiply(Transform right) => new Transform { Origin = OfPoint(right.Origin), BasisX = OfVector(right.BasisX), BasisY = OfVector(right.BasisY), BasisZ = OfVector(right.BasisZ) };
-        public static Transform operator *(Transform left, Transform right) => left.Multiply(right);
     }
 
     public class Plane
@@ -117,10 +103,6 @@ namespace Autodesk.Revit.DB
         {
             Normal = normal.Normalize();
             Origin = origin;
-            var helper = Math.Abs(Normal.Z) < 0.9 ? XYZ.BasisZ : XYZ.BasisX;
-            XVec = helper.CrossProduct(Normal).Normalize();
-            if (Math.Abs(Normal.Z) >= 0.9) XVec = Normal.Z > 0 ? XYZ.BasisX : -XYZ.BasisX;
-            YVec = Normal.CrossProduct(XVec).Normalize();
         }
 
         public static Plane CreateByNormalAndOrigin(XYZ normal, XYZ origin)
@@ -131,8 +113,6 @@ namespace Autodesk.Revit.DB
 
         public XYZ Normal { get; }
         public XYZ Origin { get; }
-        public XYZ XVec { get; }
-        public XYZ YVec { get; }
     }
 
     public class Frame
@@ -166,8 +146,6 @@ namespace Autodesk.Revit.DB
         public Outline(XYZ minimumPoint, XYZ maximumPoint) { MinimumPoint = minimumPoint; MaximumPoint = maximumPoint; }
         public XYZ MinimumPoint { get; set; }
         public XYZ MaximumPoint { get; set; }
-        public bool IsEmpty => MinimumPoint.X > MaximumPoint.X || MinimumPoint.Y > MaximumPoint.Y || MinimumPoint.Z > MaximumPoint.Z;
-
         public bool Intersects(Outline other, double tolerance) =>
             MinimumPoint.X <= other.MaximumPoint.X + tolerance && other.MinimumPoint.X <= MaximumPoint.X + tolerance &&
             MinimumPoint.Y <= other.MaximumPoint.Y + tolerance && other.MinimumPoint.Y <= MaximumPoint.Y + tolerance &&
@@ -193,7 +171,6 @@ namespace Autodesk.Revit.DB
         public IntersectionResult this[int index] => items[index];
         public IntersectionResult get_Item(int index) => items[index];
         public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
@@ -234,12 +211,6 @@ namespace Autodesk.Revit.DB
         public Curve Clone() => (Curve)MemberwiseClone();
         public void MakeUnbound() { bound = false; }
 
-        public void MakeBound(double startParameter, double endParameter)
-        {
-            if (endParameter <= startParameter) throw new ArgumentException("The end parameter must be greater than the start.");
-            start = startParameter; end = endParameter; bound = true;
-        }
-
         public Curve CreateTransformed(Transform transform) => Transformed(transform);
 
         public IntersectionResult Project(XYZ point)
@@ -250,12 +221,8 @@ namespace Autodesk.Revit.DB
             return new IntersectionResult(q, p, q.DistanceTo(point));
         }
 
-        public double Distance(XYZ point) => Project(point).Distance;
-
         public abstract IList<XYZ> Tessellate();
         public abstract Curve CreateReversed();
-
-        public SetComparisonResult Intersect(Curve curve) => Intersect(curve, out _);
 
         /// <summary>Computed for two lines; other pairs would need Revit's geometry kernel.</summary>
         public SetComparisonResult Intersect(Curve curve, out IntersectionResultArray resultArray)
@@ -359,14 +326,6 @@ namespace Autodesk.Revit.DB
             return arc;
         }
 
-        public static Arc Create(XYZ center, double radius, double startAngle, double endAngle, XYZ xAxis, XYZ yAxis) =>
-            new Arc { center = center, radius = radius, xAxis = xAxis.Normalize(), yAxis = yAxis.Normalize(), start = startAngle, end = endAngle };
-
-        public XYZ Center => center;
-        public double Radius => radius;
-        public XYZ Normal => xAxis.CrossProduct(yAxis);
-        public XYZ XDirection => xAxis;
-        public XYZ YDirection => yAxis;
         internal override double ParameterScale => radius;
 
         private double AngleOf(XYZ p)
@@ -427,11 +386,8 @@ namespace Autodesk.Revit.DB
 
         public int NumberOfCurves() => curves.Count;
         public bool IsOpen() => curves.Count == 0 || !curves.Last().GetEndPoint(1).IsAlmostEqualTo(curves[0].GetEndPoint(0), JoinTolerance);
-        public double GetExactLength() => curves.Sum(c => c.Length);
 
         public bool HasPlane() => PlaneNormal() != null;
-
-        public Plane GetPlane() => PlaneNormal() is XYZ n ? Plane.CreateByNormalAndOrigin(n, curves[0].GetEndPoint(0)) : throw new InvalidOperationException("The loop is not planar.");
 
         /// <summary>Normal of the plane holding every tessellated point, or null.</summary>
         private XYZ PlaneNormal()
@@ -539,7 +495,6 @@ namespace Autodesk.Revit.DB
         internal FaceArray(IEnumerable<Face> faces) { this.faces = faces.ToList(); }
         public Face this[int index] => faces[index];
         public int Size => faces.Count;
-        public bool IsEmpty => faces.Count == 0;
         public IEnumerator GetEnumerator() => faces.GetEnumerator();
     }
 
@@ -575,7 +530,6 @@ namespace Autodesk.Revit.DB
         private readonly List<Reference> items = new List<Reference>();
         public void Append(Reference reference) => items.Add(reference);
         public int Size => items.Count;
-        public Reference get_Item(int index) => items[index];
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
@@ -584,9 +538,8 @@ namespace Autodesk.Revit.DB
     public class ReferenceWithContext
     {
         private readonly Reference reference;
-        internal ReferenceWithContext(Reference reference, double proximity) { this.reference = reference; Proximity = proximity; }
+        internal ReferenceWithContext(Reference reference) { this.reference = reference; }
         public Reference GetReference() => reference;
-        public double Proximity { get; }
     }
 
     /// <summary>Ray casting; it needs Revit's geometry kernel.</summary>

@@ -12,16 +12,10 @@ namespace Autodesk.Revit.DB
 
         public Level(Document document, string name, double elevation) : base(document, name, BuiltInCategory.OST_Levels) { this.elevation = elevation; }
 
-        public double Elevation { get => elevation; set => Document.Modify(() => elevation, v => elevation = (double)v, value); }
+        public double Elevation => elevation;
 
         /// <summary>Elevation above the project base point; the stand-in has no separate base point, so it is the elevation.</summary>
         public double ProjectElevation => elevation;
-
-        internal override void AddBuiltIns(List<Parameter> list)
-        {
-            base.AddBuiltIns(list);
-            list.Add(Param(BuiltInParameter.LEVEL_ELEV, StorageType.Double, () => elevation, v => elevation = (double)v, SpecTypeId.Length));
-        }
     }
 
     /// <summary>A grid line; grid names are unique in the document.</summary>
@@ -413,7 +407,7 @@ namespace Autodesk.Revit.DB
 
         private IndependentTag(Document document, ElementId typeId, View view, Reference reference, bool leader, TagOrientation orientation, XYZ point) : base(document, "", BuiltInCategory.INVALID)
         {
-            this.typeId = typeId; OwnerViewId = view.Id; TaggedElementId = reference.ElementId; HasLeader = leader; TagOrientation = orientation; head = point;
+            this.typeId = typeId; OwnerViewId = view.Id; TaggedElementId = reference.ElementId; HasLeader = leader; head = point;
             category = (Document.GetElement(typeId) as Element)?.category ?? BuiltInCategory.INVALID;
         }
 
@@ -427,7 +421,6 @@ namespace Autodesk.Revit.DB
 
         public ElementId TaggedElementId { get; }
         public bool HasLeader { get; }
-        public TagOrientation TagOrientation { get; }
         public XYZ TagHeadPosition { get => head; set => Document.Modify(() => head, v => head = (XYZ)v, value); }
         public XYZ LeaderEnd => leaderEnd;
 
@@ -444,7 +437,6 @@ namespace Autodesk.Revit.DB
     {
         public LinkElementId(ElementId hostElementId) { HostElementId = hostElementId; }
         public ElementId HostElementId { get; }
-        public ElementId LinkInstanceId { get; } = ElementId.InvalidElementId;
     }
 
     public class RevitLinkType : ElementType
@@ -534,6 +526,5 @@ namespace Autodesk.Revit.DB.Architecture
         }
 
         public ElementId RoomId { get; }
-        public Room Room => Document.GetElement(RoomId) as Room;
     }
 }

@@ -23,15 +23,11 @@ namespace Autodesk.Revit.DB.Analysis
     {
         private AnalysisDisplayStyle(Document document, string name) : base(document, name, BuiltInCategory.OST_AnalysisDisplayStyle) { }
 
-        public AnalysisDisplayColoredSurfaceSettings ColoredSurfaceSettings { get; private set; }
-        public AnalysisDisplayColorSettings ColorSettings { get; private set; }
-        public AnalysisDisplayLegendSettings LegendSettings { get; private set; }
-
         public static AnalysisDisplayStyle CreateAnalysisDisplayStyle(Document document, string name, AnalysisDisplayColoredSurfaceSettings coloredSurfaceSettings, AnalysisDisplayColorSettings colorSettings, AnalysisDisplayLegendSettings legendSettings)
         {
             document.EnsureModifiable();
             if (document.Elements.OfType<AnalysisDisplayStyle>().Any(s => s.Name == name)) throw new ArgumentException("Analysis display style '" + name + "' already exists.", nameof(name));
-            return new AnalysisDisplayStyle(document, name) { ColoredSurfaceSettings = coloredSurfaceSettings, ColorSettings = colorSettings, LegendSettings = legendSettings };
+            return new AnalysisDisplayStyle(document, name);
         }
     }
 
@@ -66,10 +62,9 @@ namespace Autodesk.Revit.DB.Analysis
         private readonly List<AnalysisResultSchema> schemas = new List<AnalysisResultSchema>();
         private readonly List<Face> primitives = new List<Face>();
 
-        private SpatialFieldManager(View view, int numberOfMeasurements) { View = view; NumberOfMeasurements = numberOfMeasurements; }
+        private SpatialFieldManager(View view) { View = view; }
 
         public View View { get; }
-        public int NumberOfMeasurements { get; }
 
         /// <summary>Values per primitive and result index.</summary>
         public Dictionary<Tuple<int, int>, Tuple<FieldDomainPointsByUV, FieldValues>> Results { get; } = new Dictionary<Tuple<int, int>, Tuple<FieldDomainPointsByUV, FieldValues>>();
@@ -80,7 +75,7 @@ namespace Autodesk.Revit.DB.Analysis
         {
             if (GetSpatialFieldManager(view) != null) throw new InvalidOperationException("The view already has a spatial field manager.");
             if (numberOfMeasurements < 1) throw new ArgumentException("At least one measurement is needed.", nameof(numberOfMeasurements));
-            var m = new SpatialFieldManager(view, numberOfMeasurements);
+            var m = new SpatialFieldManager(view);
             view.spatialFieldManager = m;
             return m;
         }

@@ -10,8 +10,6 @@ namespace Autodesk.Revit.DB
 
     public static class UnitTypeId
     {
-        public static ForgeTypeId Feet { get; } = new ForgeTypeId("autodesk.unit.unit:feet");
-        public static ForgeTypeId Inches { get; } = new ForgeTypeId("autodesk.unit.unit:inches");
         public static ForgeTypeId FractionalInches { get; } = new ForgeTypeId("autodesk.unit.unit:fractionalInches");
         public static ForgeTypeId FeetFractionalInches { get; } = new ForgeTypeId("autodesk.unit.unit:feetFractionalInches");
         public static ForgeTypeId Millimeters { get; } = new ForgeTypeId("autodesk.unit.unit:millimeters");
@@ -40,7 +38,6 @@ namespace Autodesk.Revit.DB
         private FormatOptions options = new FormatOptions();
         public FormatOptions GetFormatOptions() => options.Copy();
         public void SetFormatOptions(FormatOptions formatOptions) { options = formatOptions.Copy(); }
-        public bool AppendUnitSymbol { get; set; }
     }
 
     public class ValueParsingOptions
@@ -75,8 +72,6 @@ namespace Autodesk.Revit.DB
             var unit = fo.GetUnitTypeId();
             if (unit == UnitTypeId.FractionalInches) return FeetInches(value * 12, fo.Accuracy, false);
             if (unit == UnitTypeId.FeetFractionalInches) return FeetInches(value * 12, fo.Accuracy * 12, true);
-            if (unit == UnitTypeId.Feet) return Decimal(value, fo.Accuracy);
-            if (unit == UnitTypeId.Inches) return Decimal(value * 12, fo.Accuracy);
             if (unit == UnitTypeId.Millimeters) return Decimal(value * 304.8, fo.Accuracy);
             throw new NotSupportedException("UnitFormatUtils.Format: unit " + unit + " is not formatted by the stand-in.");
         }
@@ -103,7 +98,7 @@ namespace Autodesk.Revit.DB
             if (double.IsNaN(feet) || double.IsNaN(rest)) return false;
             var unit = fo.GetUnitTypeId();
             double restFeet;
-            if (m.Groups[1].Success || m.Groups[3].Success || unit == UnitTypeId.FractionalInches || unit == UnitTypeId.Inches) restFeet = rest / 12;
+            if (m.Groups[1].Success || m.Groups[3].Success || unit == UnitTypeId.FractionalInches) restFeet = rest / 12;
             else if (unit == UnitTypeId.Millimeters) restFeet = rest / 304.8;
             else restFeet = rest;
             value = (negative ? -1 : 1) * (feet + restFeet);

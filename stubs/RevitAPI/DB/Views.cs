@@ -22,7 +22,6 @@ namespace Autodesk.Revit.DB
         public byte Red { get; }
         public byte Green { get; }
         public byte Blue { get; }
-        public bool IsValid => true;
         public override string ToString() => "(" + Red + ", " + Green + ", " + Blue + ")";
     }
 
@@ -47,13 +46,10 @@ namespace Autodesk.Revit.DB
     public class PlanViewRange
     {
         internal Dictionary<PlanViewPlane, double> offsets = new Dictionary<PlanViewPlane, double>();
-        internal Dictionary<PlanViewPlane, ElementId> levels = new Dictionary<PlanViewPlane, ElementId>();
-        internal PlanViewRange Copy() => new PlanViewRange { offsets = new Dictionary<PlanViewPlane, double>(offsets), levels = new Dictionary<PlanViewPlane, ElementId>(levels) };
+        internal PlanViewRange Copy() => new PlanViewRange { offsets = new Dictionary<PlanViewPlane, double>(offsets) };
 
         public double GetOffset(PlanViewPlane planViewPlane) => offsets.TryGetValue(planViewPlane, out var o) ? o : throw new InvalidOperationException("No offset is set for the " + planViewPlane + " of this view range.");
         public void SetOffset(PlanViewPlane planViewPlane, double offset) => offsets[planViewPlane] = offset;
-        public ElementId GetLevelId(PlanViewPlane planViewPlane) => levels.TryGetValue(planViewPlane, out var l) ? l : ElementId.InvalidElementId;
-        public void SetLevelId(PlanViewPlane planViewPlane, ElementId levelId) => levels[planViewPlane] = levelId;
     }
 
     /// <summary>A view. Host/test makes one with the constructor (schedules and legends are plain Views of that type).</summary>
@@ -154,16 +150,11 @@ namespace Autodesk.Revit.DB
             else if (mode == TemporaryViewMode.TemporaryHideIsolate) Document.Modify(() => isolated, v => isolated = (List<ElementId>)v, new List<ElementId>());
         }
 
-        public void IsolateElementTemporary(ElementId elementId) => IsolateElementsTemporary(new List<ElementId> { elementId });
-
-        public void IsolateElementsTemporary(ICollection<ElementId> elementIds)
+        public void IsolateElementTemporary(ElementId elementId)
         {
             if (!CanUseTemporaryVisibilityModes()) throw new InvalidOperationException("Temporary hide/isolate is not available in this view.");
-            Document.Modify(() => isolated, v => isolated = (List<ElementId>)v, elementIds.ToList());
+            Document.Modify(() => isolated, v => isolated = (List<ElementId>)v, new List<ElementId> { elementId });
         }
-
-        /// <summary>Elements isolated by temporary hide/isolate.</summary>
-        public ICollection<ElementId> GetIsolatedElementIds() => isolated.ToList();
 
         public void SetElementOverrides(ElementId elementId, OverrideGraphicSettings overrideGraphicSettings)
         {
@@ -310,7 +301,6 @@ namespace Autodesk.Revit.DB
         {
             base.AddBuiltIns(list);
             list.Add(Param(BuiltInParameter.SHEET_NUMBER, StorageType.String, () => sheetNumber, v => { CheckNumber((string)v); sheetNumber = (string)v; }));
-            list.Add(Param(BuiltInParameter.SHEET_NAME, StorageType.String, () => Name, v => name = (string)v));
         }
     }
 
@@ -357,15 +347,8 @@ namespace Autodesk.Revit.DB
         }
 
         public XYZ GetBoxCenter() => boxCenter;
-        public void SetBoxCenter(XYZ newCenterPoint) => Document.Modify(() => boxCenter, v => boxCenter = (XYZ)v, newCenterPoint);
 
         /// <summary>The box on the sheet: the stored box, else the view's crop box scaled onto the sheet around the box centre.</summary>
-        public Outline GetBoxOutline()
-        {
-            var bb = ComputeBoundingBox(null) ?? throw new NotSupportedException("Viewport.GetBoxOutline: viewport " + Id + " has no stored box and its view has no crop box.");
-            return new Outline(bb.Min, bb.Max);
-        }
-
         internal override BoundingBoxXYZ ComputeBoundingBox(View view)
         {
             var stored = base.ComputeBoundingBox(view);
@@ -392,8 +375,6 @@ namespace Autodesk.Revit.DB
     {
         private readonly View view;
         internal ViewCropRegionShapeManager(View view) { this.view = view; }
-
-        public bool ShapeSet => view.cropShape != null;
 
         /// <summary>A closed, planar loop of at least three curves.</summary>
         public bool IsCropRegionShapeValid(CurveLoop boundary) => boundary != null && boundary.NumberOfCurves() >= 3 && !boundary.IsOpen() && boundary.HasPlane();

@@ -26,7 +26,6 @@ namespace Autodesk.Revit.UI
         public string MainInstruction { get; set; }
         public string MainContent { get; set; }
         public string ExpandedContent { get; set; }
-        public string FooterText { get; set; }
         public bool TitleAutoPrefix { get; set; } = true;
         public bool AllowCancellation { get; set; } = true;
         public TaskDialogCommonButtons CommonButtons { get; set; }
@@ -64,8 +63,6 @@ namespace Autodesk.Revit.UI
 
         public static TaskDialogResult Show(string title, string mainInstruction) => new TaskDialog(title) { MainInstruction = mainInstruction }.Show();
 
-        public static TaskDialogResult Show(string title, string mainInstruction, TaskDialogCommonButtons buttons) =>
-            new TaskDialog(title) { MainInstruction = mainInstruction, CommonButtons = buttons }.Show();
 
         public override string ToString() => Title + ": " + MainInstruction;
     }

@@ -12,7 +12,6 @@ namespace Autodesk.Revit.UI
         public string Name { get; }
         public string Text { get; set; }
         public string ToolTip { get; set; }
-        public string LongDescription { get; set; }
     }
 
     /// <summary>A button's data; the images are kept in fields of type object (WPF is not loaded until an image is read or written).</summary>
@@ -48,11 +47,9 @@ namespace Autodesk.Revit.UI
 
     public abstract class RibbonItem
     {
-        internal RibbonItem(RibbonItemData data) { Name = data.Name; ItemText = data.Text; ToolTip = data.ToolTip; }
+        internal RibbonItem(RibbonItemData data) { Name = data.Name; ItemText = data.Text; }
         public string Name { get; }
-        public string ItemText { get; set; }
-        public string ToolTip { get; set; }
-        public bool Enabled { get; set; } = true;
+        public string ItemText { get; }
     }
 
     /// <summary>A push button on a panel or in a split button; Data is what the add-in gave.</summary>
@@ -84,12 +81,10 @@ namespace Autodesk.Revit.UI
     public class RibbonPanel
     {
         private readonly List<RibbonItem> items = new List<RibbonItem>();
-        internal RibbonPanel(string tabName, string name) { TabName = tabName; Name = name; Title = name; }
+        internal RibbonPanel(string tabName, string name) { TabName = tabName; Name = name; }
 
         public string Name { get; }
-        public string Title { get; set; }
         public string TabName { get; }
-        public bool Enabled { get; set; } = true;
 
         public RibbonItem AddItem(RibbonItemData itemData)
         {

@@ -90,7 +90,6 @@ namespace Autodesk.Revit.ApplicationServices
 
         public string VersionNumber { get; set; }
         public string VersionBuild { get; set; }
-        public string VersionName => "Autodesk Revit " + VersionNumber;
         public string Username { get; set; }
         public string LoginUserId { get; set; } = "";
         public AddInId ActiveAddInId { get; set; }
@@ -160,7 +159,6 @@ namespace Autodesk.Revit.DB
         private readonly List<Document> items;
         internal DocumentSet(IEnumerable<Document> items) { this.items = items.ToList(); }
         public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 }
@@ -255,7 +253,7 @@ namespace Autodesk.Revit.UI
         }
     }
 
-    public enum PostableCommand { TileWindows, CloseInactiveViews, CascadeWindows }
+    public enum PostableCommand { TileWindows }
 
     public class RevitCommandId
     {
