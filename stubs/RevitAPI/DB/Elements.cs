@@ -123,14 +123,14 @@ namespace Autodesk.Revit.DB
     public class LocationPoint : Location
     {
         public LocationPoint(XYZ point, double rotation = 0) { Point = point; Rotation = rotation; }
-        public XYZ Point { get; internal set; }
-        public double Rotation { get; internal set; }
+        public XYZ Point { get; }
+        public double Rotation { get; }
     }
 
     public class LocationCurve : Location
     {
         public LocationCurve(Curve curve) { Curve = curve; }
-        public Curve Curve { get; internal set; }
+        public Curve Curve { get; }
     }
 
     public class Element
@@ -208,12 +208,14 @@ namespace Autodesk.Revit.DB
 
         /// <summary>Host/test: adds (or replaces) a named (project or shared) parameter kept on this element.</summary>
         public Parameter AddParameter(string name, StorageType storageType, object value = null, bool readOnly = false, ForgeTypeId dataType = null) =>
-            AddStored(stored.FirstOrDefault(s => s.Name == name && s.Id.IntegerValue > 0)?.Id ?? Document.ParameterIdFor(name), name, storageType, value, readOnly, dataType);
+            AddStored(Document.ParameterIdFor(name), name, storageType, value, readOnly, dataType);
 
         private Parameter AddStored(ElementId id, string name, StorageType type, object value, bool readOnly, ForgeTypeId dataType)
         {
-            var old = stored;
             var next = stored.Where(s => s.Id != id).ToList();
+            // Numbers are kept as the storage type reads them (an int given for a Double parameter, a bool for an Integer one).
+            if (value != null && type == StorageType.Double) value = Convert.ToDouble(value);
+            if (value != null && type == StorageType.Integer) value = Convert.ToInt32(value);
             next.Add(new StoredValue { Id = id, Name = name, Type = type, Value = value, ReadOnly = readOnly, DataType = dataType });
             Document.Assign(() => stored, v => stored = (List<StoredValue>)v, next);
             return AllParameters().First(p => p.Id == id);
@@ -247,12 +249,9 @@ namespace Autodesk.Revit.DB
             var copy = (Element)MemberwiseClone();
             copy.stored = stored.Select(s => s.Copy()).ToList();
             copy.name = newName;
-            copy.CopyState();
             Document.AddElement(copy);
             return copy;
         }
-
-        internal virtual void CopyState() { }
 
         public override string ToString() => GetType().Name + " " + Id + " '" + Name + "'";
     }
@@ -303,9 +302,7 @@ namespace Autodesk.Revit.DB
             foreach (BuiltInCategory c in Enum.GetValues(typeof(BuiltInCategory)))
             {
                 if (c == BuiltInCategory.INVALID) continue;
-                string n = c.ToString().Substring(4);
-                bool tag = n.EndsWith("Tags");
-                items[c] = new Category(c, BuiltInCategories.NameOf(c), tag);
+                items[c] = new Category(c, BuiltInCategories.NameOf(c), c.ToString().EndsWith("Tags"));
             }
         }
 
