@@ -1,8 +1,6 @@
 // Stand-in for the Revit API (Autodesk.Revit.DB): the in-memory document, model paths, transactions, transaction groups and failure handling.
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 
 namespace Autodesk.Revit.DB
@@ -26,7 +24,7 @@ namespace Autodesk.Revit.DB
         internal readonly UI.Selection.Selection selection;
         private int nextId = 1;
 
-        /// <summary>Host/test: a project (or family) document of the session, titled after its path when a path is given.</summary>
+        /// <summary>Host/test: a project (or family) document of the session; the first one made becomes the active document.</summary>
         public Document(ApplicationServices.Application application, string title, string pathName = "", bool isFamilyDocument = false)
         {
             Application = application ?? throw new ArgumentNullException(nameof(application));
@@ -67,7 +65,8 @@ namespace Autodesk.Revit.DB
         public ModelPath GetWorksharingCentralModelPath() => centralPath ?? throw new InvalidOperationException("The document is not workshared.");
         public CloudModelPath GetCloudModelPath() => cloudPath ?? throw new InvalidOperationException("The document is not a cloud model.");
 
-        public View ActiveView => openViews.Count == 0 ? null : GetElement(openViews.Last()) as View;
+        /// <summary>The open view activated last (views deleted by a rollback drop out).</summary>
+        public View ActiveView => openViews.Select(GetElement).OfType<View>().LastOrDefault();
 
         public Element GetElement(ElementId id) => id != null && elements.TryGetValue(id.IntegerValue, out var e) ? e : null;
         public Element GetElement(Reference reference) => reference == null ? null : GetElement(reference.ElementId);

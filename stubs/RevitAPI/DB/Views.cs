@@ -82,6 +82,7 @@ namespace Autodesk.Revit.DB
 
         public ViewType ViewType { get; }
         public bool IsTemplate { get; }
+        /// <summary>Scale and orientation: the host may set them without a transaction (Revit derives the directions from the view).</summary>
         public int Scale { get; set; } = 100;
         public XYZ ViewDirection { get; set; } = XYZ.BasisZ;
         public XYZ RightDirection { get; set; } = XYZ.BasisX;
@@ -91,7 +92,6 @@ namespace Autodesk.Revit.DB
 
         internal bool IsCroppable => new[] { ViewType.FloorPlan, ViewType.CeilingPlan, ViewType.AreaPlan, ViewType.EngineeringPlan, ViewType.Section, ViewType.Elevation, ViewType.Detail, ViewType.ThreeD }.Contains(ViewType);
         internal bool IsGraphical => !new[] { ViewType.Schedule, ViewType.DrawingSheet, ViewType.ProjectBrowser, ViewType.SystemBrowser, ViewType.Report, ViewType.CostReport, ViewType.LoadsReport, ViewType.PresureLossReport, ViewType.ColumnSchedule, ViewType.PanelSchedule, ViewType.SystemsAnalysisReport, ViewType.Internal, ViewType.Undefined }.Contains(ViewType);
-
 
         public ElementId ViewTemplateId
         {

@@ -3,8 +3,9 @@
 // How to use the stand-in from tests and the host
 // ------------------------------------------------
 // Rule: members shaped like Revit's behave like Revit's (a model change needs an open Transaction and
-// a RollBack undoes it). Members marked "Host/test" in their doc comment are the stand-in's own setup
-// members; they need no transaction (inside an open one they are undone by its rollback too).
+// a RollBack undoes it). Members marked "Host/test" in their doc comment (and element constructors,
+// View.Scale and the view directions) are the stand-in's own setup members; they need no transaction
+// (inside an open one they are undone by its rollback too).
 //
 // Session (all state lives on the Application; every UIApplication made from it shares it; the
 // Application made last is Application.Current, which TaskDialog, ExternalEvent.Create and
@@ -31,14 +32,23 @@
 //   new CeilingType(doc, "2x2 ACT");  new FillPatternElement(doc, "<Solid fill>", FillPatternTarget.Drafting, true);
 //   new FilledRegionType(doc, "Solid Black");  new Wall(doc, new WallType(doc, "Generic 8\""), l1, line, 10);
 //   var fam = new Family(doc, "Title Block", BuiltInCategory.OST_TitleBlocks); new FamilyInstance(doc, new FamilySymbol(doc, fam, "A1"), ownerView: sheet);
-//   el.AddParameter(BuiltInParameter.X or "Name", StorageType.String, value); el.SetBoundingBox(box);
+//   el.AddParameter(BuiltInParameter.X or "Name", StorageType.String, value); el.SetBoundingBox(box); el.Geometry = new GeometryElement(objs);
+//   new FamilyInstance(doc, doorSymbol, point, host: wall);   var pbp = new Element(doc, "Project Base Point", BuiltInCategory.OST_ProjectBasePoint);
+//   fam.FamilyDocument = new Document(app, "Title Block", "", isFamilyDocument: true);   // what EditFamily returns
+//   new RevitLinkInstance(doc, new RevitLinkType(doc, "Link", ModelPathUtils.ConvertUserVisiblePathToModelPath(path)), linkDoc);
+//   in a transaction: var r = plan.GetViewRange(); r.SetOffset(PlanViewPlane.CutPlane, 4); plan.SetViewRange(r);
+//   in a transaction: doc.PostFailure(FailureSeverity.Warning, "text", resolutions...)  (handled at Commit by the preprocessor)
+//   Elements, parameters and view state set by the add-in are read back through Revit's own getters,
+//   e.g. plan.GetElementOverrides(id), view.get_Parameter(BuiltInParameter.VIEWPORT_DETAIL_NUMBER).AsString().
 // Point-cloud visibility: plan.ArePointCloudsHidden (set in a transaction); a template controls it
 //   while plan.ViewTemplateId names the template and the template's
 //   GetNonControlledTemplateParameterIds() lacks VIEW_POINT_CLOUD_APP_VISIBILITY (the default);
 //   plan.TemporaryViewModes.IsModeActive(TemporaryViewMode.TemporaryViewProperties) tells the temporary mode.
+//   (Point clouds are not elements here; BuiltInCategory.OST_PointClouds exists for category lookups.)
 // UI:
 //   uidoc.ActiveView = plan;                    // opens (if needed) and activates; doc.ActiveView follows
 //   uidoc.GetOpenUIViews(); uiView.Close();     // closing the document's last open view throws
+//   uiView.ZoomAndCenterRectangle(c1, c2); uiView.SetWindowRectangle(new Rectangle(l, t, r, b));   // for cursor/screen helpers
 //   uidoc.Selection.SetElementIds(ids);         // selection
 //   uidoc.Selection.QueuePick(vp);              // next PickObject answer; none left -> OperationCanceledException
 //   uidoc.Selection.Prompts                     // prompts shown by pick calls
