@@ -13,12 +13,12 @@ namespace RevitHost
     public static class Program
     {
         /// <summary>
-        /// Usage: RevitHost.exe [manifest.addin] [button text]. The manifest defaults to the Bento.addin
-        /// copied beside this program; the button to the first one on the ribbon.
+        /// Usage: RevitHost.exe [button text]. The manifest is src/Bento.addin, copied beside this program
+        /// with the add-in; the button pressed is the one given, else the first on the ribbon.
         /// </summary>
         public static int Main(string[] args)
         {
-            string manifestPath = Path.GetFullPath(args.Length > 0 ? args[0] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Bento.addin"));
+            string manifestPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Bento.addin");
             XElement addIn = XDocument.Load(manifestPath).Root.Elements("AddIn").First(a => (string)a.Attribute("Type") == "Application");
             string assemblyPath = Path.Combine(Path.GetDirectoryName(manifestPath), (string)addIn.Element("Assembly"));
             string className = (string)addIn.Element("FullClassName");
@@ -50,7 +50,7 @@ namespace RevitHost
                         foreach (var button in buttons)
                         {
                             Console.WriteLine($"    {(item is SplitButton ? "  " : "")}Button \"{Flat(button.Data.Text)}\" -> {button.ClassName}");
-                            if (pressed == null && (args.Length < 2 || Flat(button.Data.Text) == args[1]))
+                            if (pressed == null && (args.Length == 0 || Flat(button.Data.Text) == args[0]))
                                 pressed = button.Data;
                         }
                     }
@@ -68,7 +68,11 @@ namespace RevitHost
             Console.WriteLine($"Result: {command.Execute(new ExternalCommandData { Application = uiapp }, ref message, new ElementSet())}");
             Console.WriteLine($"External events run: {app.RunIdleStep()}");
             foreach (var dialog in app.DialogsShown)
-                Console.WriteLine($"Dialog \"{dialog.Title}\": {dialog.MainInstruction}{Environment.NewLine}  {dialog.MainContent}");
+            {
+                Console.WriteLine($"Dialog \"{dialog.Title}\": {dialog.MainInstruction}");
+                foreach (var text in new[] { dialog.MainContent, dialog.ExpandedContent }.Where(t => !string.IsNullOrEmpty(t)))
+                    Console.WriteLine("  " + text);
+            }
             return 0;
         }
 

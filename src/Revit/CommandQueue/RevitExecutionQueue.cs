@@ -28,17 +28,6 @@ namespace RalveZo.Revit.CommandQueue
 			externalEvent.Raise();
 		}
 
-		/// <summary>
-		/// Drops the queued work and the event, so the next Enqueue starts afresh in the session
-		/// then running (as each test's new session needs).
-		/// </summary>
-		public static void Reset()
-		{
-			Items.Clear();
-			externalEvent?.Dispose();
-			externalEvent = null;
-		}
-
 		private static IEnumerable<ThreadRouter> Routine(Action action, ThreadRouter router)
 		{
 			yield return router;

@@ -8,7 +8,7 @@
 // (inside an open one they are undone by its rollback too).
 //
 // Session (all state lives on the Application; every UIApplication made from it shares it; the
-// Application made last is Application.Current, which TaskDialog, ExternalEvent.Create and
+// Application made last is Application.Current, which TaskDialog and
 // ComponentManager.Ribbon use):
 //   var app = new Autodesk.Revit.ApplicationServices.Application(new AddInId(guid, "Bento"), "2024", "24.0.4.427", "tester");
 //   var uiapp = new UIApplication(app);             // app.MainWindowHandle, app.LoginUserId are settable
@@ -81,7 +81,8 @@ namespace Autodesk.Revit.ApplicationServices
         internal readonly List<TaskDialog> dialogsShown = new List<TaskDialog>();
         internal readonly List<RevitCommandId> postedCommands = new List<RevitCommandId>();
         internal RevitCommandId pendingCommand;
-        internal readonly List<ExternalEvent> events = new List<ExternalEvent>();
+        /// <summary>External events belong to the process, not to one session: every session's idle step runs them.</summary>
+        internal static readonly List<ExternalEvent> events = new List<ExternalEvent>();
 
         /// <summary>Host/test: starts a session with the add-in that is running; it becomes Application.Current.</summary>
         public Application(AddInId activeAddInId, string versionNumber = "2024", string versionBuild = "24.0.4.427", string username = "")
@@ -349,18 +350,16 @@ namespace Autodesk.Revit.UI
     public class ExternalEvent : IDisposable
     {
         internal readonly IExternalEventHandler handler;
-        private readonly ApplicationServices.Application session;
         internal bool raised;
         private bool disposed;
 
-        private ExternalEvent(IExternalEventHandler handler, ApplicationServices.Application session) { this.handler = handler; this.session = session; }
+        private ExternalEvent(IExternalEventHandler handler) { this.handler = handler; }
 
         public static ExternalEvent Create(IExternalEventHandler handler)
         {
             if (handler == null) throw new ArgumentNullException(nameof(handler));
-            var session = ApplicationServices.Application.Current ?? throw new InvalidOperationException("No Revit session is running.");
-            var e = new ExternalEvent(handler, session);
-            session.events.Add(e);
+            var e = new ExternalEvent(handler);
+            ApplicationServices.Application.events.Add(e);
             return e;
         }
 
@@ -378,7 +377,7 @@ namespace Autodesk.Revit.UI
         {
             disposed = true;
             raised = false;
-            session.events.Remove(this);
+            ApplicationServices.Application.events.Remove(this);
         }
     }
 }
