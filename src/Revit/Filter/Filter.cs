@@ -16,6 +16,7 @@ namespace RalveZo.Revit.Filter
         // ReSharper disable once UnusedAutoPropertyAccessor.Local
         private int categoryId { get; set; }
         public int ParameterId { get; set; }
+        [JsonProperty]
         public FilterEvaluator FilterEvaluator { get; private set; }
         public object ValueToFilterBy { get; set; }
 
