@@ -31,17 +31,5 @@ using RalveZo.Common.Math;
                 MessageIfFailed = ComposeMessage(Expected, Actual, messageIfFailed);
                 MessageIfPassed = ComposeMessage(Expected, Actual, messageIfPassed);
             }
-
-            private string ComposeMessage(object expected, object actual, string message)
-            {
-                string composedMessage = "";
-                // A null or empty message leaves only the Expected and Actual lines.
-                if (message != null && message != "")
-                {
-                    composedMessage = message + System.Environment.NewLine;
-                }
-                composedMessage += $"Expected: \t{expected}" + System.Environment.NewLine + $"Actual:... \t{actual}";
-                return composedMessage;
-            }
         }
     }

@@ -19,16 +19,5 @@ namespace RalveZo.RevitTestKit.Assertions
             MessageIfFailed = ComposeMessage(Expected, Actual, messageIfFailed);
             MessageIfPassed = ComposeMessage(Expected, Actual, messageIfPassed);
         }
-
-        private string ComposeMessage(object expected, object actual, string message)
-        {
-            string composedMessage = "";
-            if (message != null && message != "")
-            {
-                composedMessage = message + System.Environment.NewLine;
-            }
-            composedMessage += $"Expected: \t{expected}" + System.Environment.NewLine + $"Actual:... \t{actual}";
-            return composedMessage;
-        }
     }
 }

@@ -35,17 +35,5 @@ using RalveZo.Common.Math;
                 MessageIfFailed = ComposeMessage(Expected, Actual, messageIfFailed);
                 MessageIfPassed = ComposeMessage(Expected, Actual, messageIfPassed);
             }
-
-            private string ComposeMessage(XYZ expected, XYZ actual, string message)
-            {
-                string composedMessage = "";
-                // Without a caller message the text begins directly with the Expected line.
-                if (message != null && message != "")
-                {
-                    composedMessage = message + System.Environment.NewLine;
-                }
-                composedMessage += $"Expected: \t{expected}" + System.Environment.NewLine + $"Actual:... \t{actual}";
-                return composedMessage;
-            }
         }
     }

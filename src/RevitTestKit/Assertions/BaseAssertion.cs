@@ -18,6 +18,21 @@ namespace RalveZo.RevitTestKit.Assertions
             MessageIfFailed = messageIfFailed;
         }
 
+        /// <summary>
+        /// The caller's message, if any, on its own line, then the Expected and Actual lines. A null
+        /// or empty message leaves only the Expected and Actual lines.
+        /// </summary>
+        protected static string ComposeMessage(object expected, object actual, string message)
+        {
+            string composedMessage = "";
+            if (message != null && message != "")
+            {
+                composedMessage = message + System.Environment.NewLine;
+            }
+            composedMessage += $"Expected: \t{expected}" + System.Environment.NewLine + $"Actual:... \t{actual}";
+            return composedMessage;
+        }
+
         public override string ToString()
         {
             return Pass ? "Passed: " + MessageIfPassed : "Failed: " + MessageIfFailed;
