@@ -234,9 +234,10 @@ namespace Bento.Tests
         }
 
         [Theory]
-        [InlineData(FailureSeverity.Warning, TransactionStatus.Committed, "Renamed")]
-        [InlineData(FailureSeverity.Error, TransactionStatus.RolledBack, "Level 1")]
-        public void SetFailureHandling_HandlerReadsFailureAndRollsBackErrors(FailureSeverity severity, TransactionStatus expected, string nameAfter)
+        [InlineData(FailureSeverity.Warning, true, TransactionStatus.Committed, "Renamed")]
+        [InlineData(FailureSeverity.Error, true, TransactionStatus.Committed, "Renamed")]
+        [InlineData(FailureSeverity.Error, false, TransactionStatus.RolledBack, "Level 1")]
+        public void SetFailureHandling_HandlerReadsFailureAndRollsBackUnresolvedErrors(FailureSeverity severity, bool resolvable, TransactionStatus expected, string nameAfter)
         {
             var s = new TestSession();
             var level = new Level(s.Doc, "Level 1", 0);
@@ -246,7 +247,7 @@ namespace Bento.Tests
             {
                 t.Start();
                 level.Name = "Renamed";
-                s.Doc.PostFailure(severity, "Something is off", FailureResolutionType.DeleteElements);
+                s.Doc.PostFailure(severity, "Something is off", resolvable ? new[] { FailureResolutionType.DeleteElements } : new FailureResolutionType[0]);
                 status = t.Commit();
             }
 

@@ -8,6 +8,7 @@ namespace RalveZo.Bento.Utilities
     {
         public AddinException() : base()
         {
+            Message = base.Message;
         }
 
         public AddinException(string message) : base(message)
@@ -26,11 +27,13 @@ namespace RalveZo.Bento.Utilities
 
         protected AddinException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
+            Message = base.Message;
+            InnerExceptionMessage = InnerException?.Message;
         }
 
         /// <summary>
-        /// This is a getter-only override. The parameterless and serialization constructors never
-        /// set it, so Message returns null for those.
+        /// This is a getter-only override, set by every constructor: the parameterless and
+        /// serialization constructors take the base exception's text.
         /// </summary>
         public override string Message { get; }
         public string InnerExceptionMessage { get; }

@@ -38,7 +38,8 @@ namespace RalveZo.Bento.Utilities
                 {
                     ml = JtVisualDebugger.CreateModelLine(doc, p1, p2);
 
-                    transaction.Commit();
+                    // A commit that ends rolled back, e.g. by a failure preprocessor, leaves no line.
+                    if (transaction.Commit() != TransactionStatus.Committed) ml = null;
                 }
                 catch (Exception)
                 {

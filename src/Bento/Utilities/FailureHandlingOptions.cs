@@ -41,8 +41,8 @@ namespace RalveZo.Bento.Utilities
             }
 
             /// <summary>
-            /// Warnings are deleted. The first error ends processing with a rollback, so later
-            /// messages are not inspected. ErrorMessage and ErrorSeverity hold the last message
+            /// Warnings are deleted. The first error ends processing, with a commit when it was
+            /// resolved and a rollback otherwise, so later messages are not inspected. ErrorMessage and ErrorSeverity hold the last message
             /// read.
             /// </summary>
             public FailureProcessingResult PreprocessFailures(FailuresAccessor failuresAccessor)
@@ -68,6 +68,7 @@ namespace RalveZo.Bento.Utilities
                                 if (failuresAccessor.IsFailureResolutionPermitted(failureMessageAccessor, FailureResolutionType.Default))
                                 {
                                     failuresAccessor.ResolveFailure(failureMessageAccessor);
+                                    return FailureProcessingResult.ProceedWithCommit;
                                 }
                                 else
                                 {
@@ -98,13 +99,13 @@ namespace RalveZo.Bento.Utilities
                                         {
                                             // Try the next resolution type
                                         }
-                                        if (ok) break;
+                                        if (ok) return FailureProcessingResult.ProceedWithCommit;
                                     }
                                 }
                             }
 
-                            // Reached for every error, resolved or not, so the transaction is
-                            // always rolled back.
+                            // Reached for an error that was not resolved, so the transaction is
+                            // rolled back; a resolved one is committed above.
                             return FailureProcessingResult.ProceedWithRollBack;
                         }
                     }

@@ -94,16 +94,16 @@ namespace RalveZo.Bento.Utilities
 
         static private string GetStringFromURLTextNote(string url)
         {
-            var client = new WebClient();
+            using var client = new WebClient();
             
-            var textStream = client.OpenRead(url);
+            using var textStream = client.OpenRead(url);
 
             if(textStream == null)
             {
                 return "";
             }
 
-            StreamReader reader = new StreamReader(textStream);
+            using StreamReader reader = new StreamReader(textStream);
 
             if (reader == StreamReader.Null)
             {

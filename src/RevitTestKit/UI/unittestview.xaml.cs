@@ -31,7 +31,10 @@ namespace RalveZo.RevitTestKit.UI
             var helper = new System.Windows.Interop.WindowInteropHelper(this);
             helper.Owner = revitWindow;
 
-            this.DataContext = new UnitTestViewModel(numberOfTests);
+            var viewModel = new UnitTestViewModel(numberOfTests);
+            this.DataContext = viewModel;
+            // The timer is released with the window, so it no longer ticks once the window is closed.
+            this.Closed += (s, e) => viewModel.StopTimer();
 
             InitializeComponent();
         }
@@ -111,6 +114,12 @@ namespace RalveZo.RevitTestKit.UI
         {
             this.Timer.Elapsed += TimeElapsedEvent;
             this.Timer.Start();
+        }
+
+        internal void StopTimer()
+        {
+            this.Timer.Elapsed -= TimeElapsedEvent;
+            this.Timer.Dispose();
         }
         /// <summary>
         /// Elapsed time is counted by adding one second per tick rather than measured from a clock,

@@ -139,6 +139,7 @@ namespace Autodesk.Revit.DB
         public bool EnableTemporaryViewPropertiesMode(ElementId templateId)
         {
             if (!CanUseTemporaryVisibilityModes()) throw new InvalidOperationException("Temporary view properties are not available in this view.");
+            if (templateId != null && templateId != ElementId.InvalidElementId && !(Document.GetElement(templateId) is View t && t.IsTemplate)) throw new ArgumentException("The id is neither a view template nor InvalidElementId.", nameof(templateId));
             Document.Modify(() => temporaryTemplateId, v => temporaryTemplateId = (ElementId)v, templateId ?? ElementId.InvalidElementId);
             Document.Modify(() => temporaryPropertiesOn, v => temporaryPropertiesOn = (bool)v, true);
             return true;

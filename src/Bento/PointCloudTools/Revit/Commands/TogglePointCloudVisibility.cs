@@ -51,7 +51,7 @@ namespace RalveZo.Bento.PointCloudTools.Revit.Commands
                             // Temporary view properties let the view override its template without
                             // editing the template itself.
                             if (view.TemporaryViewModes.IsModeAvailable(TemporaryViewMode.TemporaryViewProperties))
-                                view.EnableTemporaryViewPropertiesMode(view.Id);
+                                view.EnableTemporaryViewPropertiesMode(ElementId.InvalidElementId);
                             else
                             {
                                 // Returning here skips Commit, so the transaction is disposed
@@ -73,9 +73,8 @@ namespace RalveZo.Bento.PointCloudTools.Revit.Commands
                             t.RollBack();
                         }
 
-                        // Failures inside the transaction are swallowed without a message; only
-                        // errors outside it reach the dialog below.
-                        return;
+                        // Passed on to the dialog below.
+                        throw;
                     }
                 }
             }

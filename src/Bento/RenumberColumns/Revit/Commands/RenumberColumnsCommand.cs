@@ -54,7 +54,7 @@ namespace RalveZo.Bento.RenumberColumns.Revit.Commands
                     return;
 
                 //renumber the column grid, renumbering recursivly if necessary.
-                Transaction t = new Transaction(doc);
+                using Transaction t = new Transaction(doc);
                 t.Start("Renumber Column Grids");
                 // Clashing names are bumped within the same transaction, so the whole chain
                 // commits or fails together.

@@ -86,7 +86,7 @@ namespace RalveZo.Bento.RenumberViews.Revit.Commands
 
                 string newDetailNumber = userInputWindowVM.NewDetailNumber;
 
-                Transaction t = new Transaction(doc);
+                using Transaction t = new Transaction(doc);
                 t.Start("Change Detail Number(s)");
 
                 //placeholder
