@@ -53,7 +53,7 @@ namespace RalveZo.Revit
             fo.SetUnitTypeId(UnitTypeId.FractionalInches);
             vpo.SetFormatOptions(fo);
             // Negative entries are rejected by this parse and then fall to the plain number path
-            // below.
+            // below, which reads them as inches too.
             vpo.AllowedValues = AllowedValues.NonNegative;
 
             if (UnitFormatUtils.TryParse(imperialUnits, SpecTypeId.Length, size, vpo,
@@ -62,14 +62,13 @@ namespace RalveZo.Revit
                 return val;
             }
 
-            // Fallback for bare numbers, taken as feet as written; unparseable text gives 0 rather
-            // than an error.
+            // Fallback for bare numbers, taken as inches; unparseable text gives NaN, as no length.
             if (double.TryParse(size, out double val2))
             {
-                return val2;
+                return Common.Math.Math.InToFt(val2);
             }
 
-            return 0.0;
+            return double.NaN;
         }
 
         public static double ParseFeetFromFracFeetInches(string size, double precision = (1 / 16.0))
@@ -87,12 +86,13 @@ namespace RalveZo.Revit
                 return val;
             }
 
+            // Fallback for bare numbers, taken as feet; unparseable text gives NaN, as no length.
             if (double.TryParse(size, out double val2))
             {
                 return val2;
             }
 
-            return 0.0;
+            return double.NaN;
         }
     }
 

@@ -117,6 +117,16 @@ namespace Bento.Tests
         }
 
         [Fact]
+        public void TrySetHost_FalseWhenHostParameterRefusesTheValue()
+        {
+            var s = new TestSession();
+            var door = new FamilyInstance(s.Doc, new FamilySymbol(s.Doc, new Family(s.Doc, "Single Door", BuiltInCategory.OST_Doors), "36\" x 84\""), XYZ.Zero);
+            door.AddParameter(BuiltInParameter.HOST_ID_PARAM, StorageType.Integer, -1);
+
+            Assert.False(door.TrySetHost(new HostObject(s.Doc, "Wall", BuiltInCategory.OST_Walls)));
+        }
+
+        [Fact]
         public void LinkUtil_FindsLoadedLinkDocumentsAndLinkedElements()
         {
             var s = new TestSession("Host");
@@ -131,6 +141,16 @@ namespace Bento.Tests
         }
 
         [Fact]
+        public void GetRevitLinkInstanceDocument_LinkedDocumentNotHostWhoseTitleIsInTheName()
+        {
+            var s = new TestSession("Tower");
+            var linkDoc = new Document(s.App, "Tower Structure", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Tower Structure.rvt"));
+            var linkType = new RevitLinkType(s.Doc, "Tower Structure.rvt", ModelPathUtils.ConvertUserVisiblePathToModelPath(linkDoc.PathName));
+
+            Assert.Same(linkDoc, LinkUtil.GetRevitLinkInstanceDocument(s.Doc, new RevitLinkInstance(s.Doc, linkType, linkDoc)));
+        }
+
+        [Fact]
         public void OrderCurvesIntoContinuousCurveLoop_ReordersAndFlipsCurves()
         {
             var curves = new List<Curve> { L(0, 0, 10, 0), L(0, 10, 10, 10), L(0, 10, 0, 0), L(10, 0, 10, 10) };
@@ -141,6 +161,21 @@ namespace Bento.Tests
             for (int i = 0; i < 4; i++)
                 Assert.True(loop[i].GetEndPoint(1).IsAlmostEqualTo(loop[(i + 1) % 4].GetEndPoint(0)), "curve " + i + " does not meet the next");
             Assert.True(loop[2].GetEndPoint(0).IsAlmostEqualTo(new XYZ(10, 10, 0)));
+        }
+
+        [Fact]
+        public void JoinCollinearCurvesFromUnorderedList_JoinsTouchingLinesNotOffsetOnes()
+        {
+            var joined = CurveUtil.JoinCollinearCurvesFromUnorderedList(new List<Curve> { L(0, 0, 5, 0), L(5, 0, 10, 0), L(0, 1, 10, 1) }, 1e-6);
+
+            Func<Curve, string> ends = c => c.GetEndPoint(0) + "-" + c.GetEndPoint(1);
+            Assert.Equal(new[] { L(0, 0, 10, 0), L(0, 1, 10, 1) }.Select(ends), joined.Select(ends));
+        }
+
+        [Fact]
+        public void PointsAlongCurve_GivesTheNumberAsked()
+        {
+            Assert.Equal(11, CurveUtil.PointsAlongCurve(L(0, 0, 10, 0), 11).Count);
         }
 
         [Fact]
@@ -176,6 +211,27 @@ namespace Bento.Tests
             Assert.Equal(new[] { doorTag.Id }, TagUtil.GetAllTagTypesByBuiltInCategory(s.Doc, tagCategory).Select(t => t.Id));
             Assert.Equal(BuiltInCategory.OST_Rooms, TagUtil.GetCategoryFromTagCategory(s.Doc, BuiltInCategory.OST_RoomTags));
             Assert.Equal((BuiltInCategory)(-1), TagUtil.GetTagCategoryFromCategory(s.Doc, BuiltInCategory.OST_Levels));
+        }
+
+        [Fact]
+        public void GetTagCategoryFromCategory_TagNameIsCategoryNamePlusTags()
+        {
+            Assert.Equal(BuiltInCategory.OST_GenericModelTags, TagUtil.GetTagCategoryFromCategory(new TestSession().Doc, BuiltInCategory.OST_GenericModel));
+        }
+
+        [Fact]
+        public void TagCreate_FreeLeaderEndMovedAttachedLeft()
+        {
+            var s = new TestSession();
+            var plan = new ViewPlan(s.Doc, new Level(s.Doc, "Level 1", 0), "Plan");
+            var tagType = new FamilySymbol(s.Doc, new Family(s.Doc, "Door Tag", BuiltInCategory.OST_DoorTags), "Standard");
+            var door = new FamilyInstance(s.Doc, new FamilySymbol(s.Doc, new Family(s.Doc, "Single Door", BuiltInCategory.OST_Doors), "36\" x 84\""), XYZ.Zero);
+
+            var tag = (IndependentTag)TagCreation.TagCreate(plan, tagType, door, true, TagOrientation.Horizontal, LeaderEndCondition.Free, new XYZ(5, 5, 0), new XYZ(1, 1, 0));
+            var attached = (IndependentTag)TagCreation.TagCreate(plan, tagType, door, true, TagOrientation.Horizontal, LeaderEndCondition.Attached, new XYZ(5, 5, 0), new XYZ(1, 1, 0));
+
+            Assert.Equal((LeaderEndCondition.Free, new XYZ(1, 1, 0).ToString()), (tag.LeaderEndCondition, tag.LeaderEnd.ToString()));
+            Assert.Null(attached.LeaderEnd);
         }
 
         [Fact]
@@ -310,6 +366,30 @@ namespace Bento.Tests
             Assert.Equal("B", FilterNames(back, elements));
         }
 
+        [Fact]
+        public void Filter_ElementWithoutTheParameterIsLeftOut()
+        {
+            var s = new TestSession();
+            var elements = ElementsWith(s.Doc, "Mark", StorageType.String, null, "Alpha", "Beta");
+            elements.Add(new Element(s.Doc, "C", BuiltInCategory.OST_GenericModel));
+            var p = elements[0].LookupParameter("Mark");
+
+            Assert.Equal("B", FilterNames(new FilterFactory(p, FilterEvaluator.Equals).ParseInputValue("Beta", p).BuildFilter(), elements));
+        }
+
+        [Fact]
+        public void Filter_JsonRoundTripKeepsIntegerValue()
+        {
+            var s = new TestSession();
+            var elements = ElementsWith(s.Doc, "Count", StorageType.Integer, null, 1, 2, 3);
+            var p = elements[0].LookupParameter("Count");
+            var settings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto };
+
+            var back = JsonConvert.DeserializeObject<IFilter>(JsonConvert.SerializeObject(new FilterFactory(p, FilterEvaluator.Equals).ParseInputValue("2", p).BuildFilter(), typeof(IFilter), settings), settings);
+
+            Assert.Equal("B", FilterNames(back, elements));
+        }
+
         [Theory]
         [InlineData("Inches", 1.5 / 12, "1 1/2\"")]
         [InlineData("FeetInches", 1.5 + 1 / 96.0, "1' - 6 1/8\"")]
@@ -323,10 +403,11 @@ namespace Bento.Tests
         [Theory]
         [InlineData("Inches", "6 1/2\"", 6.5 / 12)]
         [InlineData("Inches", "3", 0.25)]
-        [InlineData("Inches", "-3", -3.0)]
-        [InlineData("Inches", "abc", 0.0)]
+        [InlineData("Inches", "-3", -0.25)]
+        [InlineData("Inches", "abc", double.NaN)]
         [InlineData("FeetInches", "1' 6 1/2\"", 1.5 + 0.5 / 12)]
         [InlineData("FeetInches", "2", 2.0)]
+        [InlineData("FeetInches", "abc", double.NaN)]
         public void ParseFeet_ReadsFractionsOrFallsBackToPlainNumber(string unit, string text, double feet)
         {
             var value = unit == "Inches" ? UnitUtil.ParseFeetFromFracInches(text) : UnitUtil.ParseFeetFromFracFeetInches(text, 1 / 192.0);

@@ -26,11 +26,15 @@ namespace RalveZo.Revit.Annotations
 						{
 							//move the head to the location of the insertPoint
 							newTag.TagHeadPosition = tgPoint;
-							// The leader end is moved only when the tag accepts the given end
-							// condition. Otherwise it keeps its default end.
+							// The end condition is set only when the tag accepts it; otherwise the tag keeps
+							// its default. Only a free leader end is moved, an attached one stays on the element.
 							if (newTag.CanLeaderEndConditionBeAssigned(condition))
 							{
-								newTag.SetLeaderEnd(reference, leaderEndPoint);
+								newTag.LeaderEndCondition = condition;
+								if (condition == LeaderEndCondition.Free)
+								{
+									newTag.SetLeaderEnd(reference, leaderEndPoint);
+								}
 							}
 						}
 

@@ -41,7 +41,7 @@ namespace RalveZo.Revit.Annotations
 			var possibleNames = new[]
 								{
 									category.ToString().Replace("s", "Tags"),
-									category.ToString().Insert(category.ToString().Length - 1, "Tags"),
+									category.ToString().Insert(category.ToString().Length, "Tags"),
 									category.ToString().Replace("System", "Tags")
 								};
 

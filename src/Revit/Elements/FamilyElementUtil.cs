@@ -399,9 +399,8 @@ namespace RalveZo.Revit.Elements
                 try
                 {
                     // Any failure, such as a read-only or missing host parameter, rolls back and
-                    // returns false instead of throwing.
-                    hostParam.Set(newHost.Id);
-                    hasSet = true;
+                    // returns false instead of throwing; a value the parameter refuses returns false.
+                    hasSet = hostParam.Set(newHost.Id);
                     if (t.HasStarted())
                     {
                         t.Commit();

@@ -92,10 +92,9 @@ namespace RalveZo.Revit.Elements
             Document returnDoc = null;
             foreach (Document doc in _doc.Application.Documents)
             {
-                // Matches by substring of the title, so the first open document whose title is
-                // contained in the instance name wins; the host document itself can match. Null
-                // when none is found.
-                if (rvtLinkInstance.Name.Contains(doc.Title))
+                // The open document that the instance has loaded; null when none is found, as for
+                // an unloaded link.
+                if (doc.Equals(rvtLinkInstance.GetLinkDocument()))
                 {
                     returnDoc = doc;
                     break;

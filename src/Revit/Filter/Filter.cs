@@ -66,9 +66,9 @@ namespace RalveZo.Revit.Filter
 
         public bool EvaluateElement(Element e)
         {
-            // Null when the element lacks the parameter; the evaluation below then goes through p.
+            // Null when the element lacks the parameter; such an element never matches.
             var parameter = e.Parameters.Cast<Parameter>().FirstOrDefault(p => p.Id.IntegerValue.Equals(ParameterId));
-            return EvaluateParameter(parameter);
+            return parameter != null && EvaluateParameter(parameter);
         }
 
         private bool EvaluateParameter(Parameter p)
@@ -82,6 +82,10 @@ namespace RalveZo.Revit.Filter
             {
                 case int v:
                     filterParamValue = p.AsInteger();
+                    break;
+                case long v:
+                    // An integer value read back from JSON.
+                    filterParamValue = (long)p.AsInteger();
                     break;
                 case double v:
                     filterParamValue = p.AsDouble();

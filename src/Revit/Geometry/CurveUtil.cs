@@ -70,10 +70,10 @@ namespace RalveZo.Revit.Geometry
 
             pts.Add(p);
             // numberPts of 1 divides by zero; with 5, increment is 0.25, giving 0, 0.25, 0.5,
-            // 0.75, 1. Floating accumulation can add an extra point just below 1.
+            // 0.75, 1. The loop stops half a step short of 1, so rounding adds no extra point.
             double increment = 1.0 / (numberPts - 1);
             double parameterInDecimal = increment;
-            while (parameterInDecimal < 1)
+            while (parameterInDecimal < 1 - increment / 2)
             {
                 XYZ pt = c.Evaluate(parameterInDecimal, true);
                 pts.Add(pt);
@@ -277,7 +277,10 @@ namespace RalveZo.Revit.Geometry
                     double e = c.Project(testCurve.GetEndPoint(1)).Parameter;
                     XYZ crvDerivE = c.ComputeDerivatives(e, true).BasisX;
 
-                    if (crvDerivS.IsParallel(firstS, parallelTolerance) || crvDerivE.IsParallel(firstE, parallelTolerance))
+                    // An end of the candidate must also lie on the kept curve, so parallel but
+                    // offset curves are not joined.
+                    if ((crvDerivS.IsParallel(firstS, parallelTolerance) && c.Evaluate(s, false).IsAlmostEqualTo(testCurve.GetEndPoint(0))) ||
+                        (crvDerivE.IsParallel(firstE, parallelTolerance) && c.Evaluate(e, false).IsAlmostEqualTo(testCurve.GetEndPoint(1))))
                     {
                         sameCurves.Add(c);
                         finalCurves.Remove(c);
@@ -286,11 +289,13 @@ namespace RalveZo.Revit.Geometry
                 if (sameCurves.Count > 0)
                 {
                     sameCurves.Add(testCurve);
-                    // Spans the smallest start to largest end parameter of the group, evaluated on
-                    // the candidate curve, and always produces a Line.
-                    double min = sameCurves.Min(c => c.GetEndParameter(0));
-                    double max = sameCurves.Max(c => c.GetEndParameter(1));
-                    testCurve = Line.CreateBound(testCurve.Evaluate(min, false), testCurve.Evaluate(max, false));
+                    // Spans the group's end points as projected onto the candidate curve made
+                    // unbound, and always produces a Line.
+                    Curve axis = testCurve.Clone();
+                    axis.MakeUnbound();
+                    double min = sameCurves.Min(c => Math.Min(axis.Project(c.GetEndPoint(0)).Parameter, axis.Project(c.GetEndPoint(1)).Parameter));
+                    double max = sameCurves.Max(c => Math.Max(axis.Project(c.GetEndPoint(0)).Parameter, axis.Project(c.GetEndPoint(1)).Parameter));
+                    testCurve = Line.CreateBound(axis.Evaluate(min, false), axis.Evaluate(max, false));
                 }
                 finalCurves.Add(testCurve);
             }

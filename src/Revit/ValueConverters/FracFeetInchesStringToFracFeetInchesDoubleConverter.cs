@@ -1,4 +1,5 @@
 using System;
+using System.Windows;
 using System.Windows.Data;
 
 namespace RalveZo.Revit.ValueConverters
@@ -30,13 +31,14 @@ namespace RalveZo.Revit.ValueConverters
         }
 
         /// <summary>
-        /// Text that cannot be read becomes 0.0 instead of a binding error, so an invalid entry
-        /// silently sets the source to zero.
+        /// Text that cannot be read gives no value, so the binding reports a conversion error and
+        /// the source keeps its length.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter,
                                   System.Globalization.CultureInfo culture)
         {
-            return UnitUtil.ParseFeetFromFracFeetInches(value?.ToString());
+            double feet = UnitUtil.ParseFeetFromFracFeetInches(value?.ToString());
+            return double.IsNaN(feet) ? DependencyProperty.UnsetValue : (object)feet;
         }
 
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Windows;
 using System.Windows.Data;
 
 namespace RalveZo.Revit.ValueConverters
@@ -30,13 +31,14 @@ namespace RalveZo.Revit.ValueConverters
         }
 
         /// <summary>
-        /// The value is cast to string, so a non-string target value throws here. Unreadable or
-        /// negative text is handled by the parse helper and may become 0.0.
+        /// The value is cast to string, so a non-string target value throws here. Unreadable text
+        /// gives no value, so the binding reports a conversion error and the source keeps its length.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter,
                                   System.Globalization.CultureInfo culture)
         {
-            return UnitUtil.ParseFeetFromFracInches((string)value);
+            double feet = UnitUtil.ParseFeetFromFracInches((string)value);
+            return double.IsNaN(feet) ? DependencyProperty.UnsetValue : (object)feet;
         }
     }
 }

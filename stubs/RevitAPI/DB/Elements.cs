@@ -334,6 +334,7 @@ namespace Autodesk.Revit.DB
         OST_GenericModel, OST_Grids, OST_Levels, OST_Views, OST_Sheets, OST_Schedules, OST_Viewports, OST_TitleBlocks,
         OST_Lines, OST_DetailComponents, OST_Dimensions, OST_TextNotes, OST_Materials, OST_RvtLinks, OST_ProjectBasePoint,
         OST_PointClouds, OST_SketchLines, OST_AnalysisDisplayStyle, OST_Cameras,
+        OST_GenericModelTags,
     }
 
     internal static class BuiltInCategories

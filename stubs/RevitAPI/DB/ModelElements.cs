@@ -404,6 +404,7 @@ namespace Autodesk.Revit.DB
     {
         private XYZ head;
         private XYZ leaderEnd;
+        private LeaderEndCondition endCondition = LeaderEndCondition.Attached;
 
         private IndependentTag(Document document, ElementId typeId, View view, Reference reference, bool leader, TagOrientation orientation, XYZ point) : base(document, "", BuiltInCategory.INVALID)
         {
@@ -426,9 +427,16 @@ namespace Autodesk.Revit.DB
 
         public bool CanLeaderEndConditionBeAssigned(LeaderEndCondition leaderEndCondition) => HasLeader;
 
+        public LeaderEndCondition LeaderEndCondition
+        {
+            get => endCondition;
+            set { if (!CanLeaderEndConditionBeAssigned(value)) throw new InvalidOperationException("The end condition cannot be assigned to this tag."); Document.Modify(() => endCondition, v => endCondition = (LeaderEndCondition)v, value); }
+        }
+
         public void SetLeaderEnd(Reference referenceTagged, XYZ pnt)
         {
             if (!HasLeader) throw new InvalidOperationException("The tag has no leader.");
+            if (endCondition != LeaderEndCondition.Free) throw new InvalidOperationException("The leader end condition is not free.");
             Document.Modify(() => leaderEnd, v => leaderEnd = (XYZ)v, pnt);
         }
     }
