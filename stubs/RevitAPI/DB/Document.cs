@@ -115,6 +115,14 @@ namespace Autodesk.Revit.DB
             return loadedFamily.FamilyDocument ?? throw new NotSupportedException("Document.EditFamily: no family document is stored for family '" + loadedFamily.Name + "'.");
         }
 
+        /// <summary>Closes the document without a window (e.g. one opened by EditFamily); the active document cannot be closed.</summary>
+        public bool Close(bool saveModified)
+        {
+            if (Application.ActiveDocument == this) throw new InvalidOperationException("The active document cannot be closed.");
+            Application.RemoveDocument(this);
+            return true;
+        }
+
         public ElementId GetDefaultElementTypeId(ElementTypeGroup defaultTypeId) => defaultTypes.TryGetValue(defaultTypeId, out var id) ? id : ElementId.InvalidElementId;
 
         public void SetDefaultElementTypeId(ElementTypeGroup defaultTypeId, ElementId typeId)
@@ -283,6 +291,36 @@ namespace Autodesk.Revit.DB
             var result = failureOptions.Preprocessor?.PreprocessFailures(accessor) ?? FailureProcessingResult.Continue;
             if (result == FailureProcessingResult.ProceedWithRollBack) return false;
             return !failures.Any(f => f.GetSeverity() != FailureSeverity.Warning);
+        }
+
+        public void Dispose()
+        {
+            if (status == TransactionStatus.Started) RollBack();
+        }
+    }
+
+    /// <summary>A part of the open transaction that can be rolled back on its own; it needs an open transaction.</summary>
+    public class SubTransaction : IDisposable
+    {
+        private readonly Document document;
+        private int mark;
+        private TransactionStatus status = TransactionStatus.Uninitialized;
+
+        public SubTransaction(Document document) { this.document = document ?? throw new ArgumentNullException(nameof(document)); }
+
+        public TransactionStatus Start()
+        {
+            if (status != TransactionStatus.Uninitialized) throw new InvalidOperationException("The sub-transaction has already been started.");
+            if (document.openTransaction == null) throw new InvalidOperationException("A sub-transaction can only be started inside an open transaction.");
+            mark = document.LogMark;
+            return status = TransactionStatus.Started;
+        }
+
+        public TransactionStatus RollBack()
+        {
+            if (status != TransactionStatus.Started) throw new InvalidOperationException("The sub-transaction has not been started.");
+            document.UndoTo(mark);
+            return status = TransactionStatus.RolledBack;
         }
 
         public void Dispose()

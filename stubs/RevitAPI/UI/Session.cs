@@ -129,6 +129,8 @@ namespace Autodesk.Revit.ApplicationServices
             if (ActiveDocument == null) ActiveDocument = document;
         }
 
+        internal void RemoveDocument(Document document) => documents.Remove(document);
+
         /// <summary>Host/test: answers for the next task dialogs, in order.</summary>
         public Queue<TaskDialogResult> DialogAnswers { get; } = new Queue<TaskDialogResult>();
 
