@@ -151,7 +151,8 @@ namespace RalveZo.Revit.Sheets
         /// <summary>
         /// Measures the title block's margins by opening its family and reading its detail lines.
         /// All four widths stay 0 when the symbol is null, when the owning document is modifiable,
-        /// or when either ray below crosses no border line left of or below the centre.
+        /// or when either ray below crosses no border line on one side of the centre. The family
+        /// document is closed again once its lines are read.
         /// </summary>
         public static void GetTitleBlockBorderWidths(FamilySymbol titleblockFamily, out double rightBorder, out double topBorder, out double leftBorder, out double bottomBorder)
         {
@@ -216,6 +217,7 @@ namespace RalveZo.Revit.Sheets
             var tbUMax = obb.Max.U;
             var tbVMin = obb.Min.V;
             var tbVMax = obb.Max.V;
+            famDoc.Close(false);
             
             var uAvg = (tbUMax + tbUMin) / 2;
             var vAvg = (tbVMax + tbVMin) / 2;
@@ -223,9 +225,9 @@ namespace RalveZo.Revit.Sheets
             
             var tbMidpoint = new XYZ(uAvg, vAvg, 0);
 
-            // A horizontal ray through the centre. Vertical lines it crosses left of the centre
-            // are counted, and the first crossing at or right of the centre is kept as the
-            // right-hand border line.
+            // A horizontal ray through the centre. The last vertical line it crosses left of the
+            // centre is remembered by its position in the list plus one, and the first crossing at
+            // or right of the centre is kept as the right-hand border line.
             var l1 = Line.CreateUnbound(tbMidpoint, XYZ.BasisX);
             int i = 0;
             Line leftCropBorderLine = null;
@@ -239,7 +241,7 @@ namespace RalveZo.Revit.Sheets
                     //Determine if the intersection point is greater or less than the mid point of the inclined line
                     if (intersectionResult1[0].XYZPoint.X < uAvg)
                     {
-                        i++;
+                        i = verticalSegmentList.IndexOf(borderLine) + 1;
                     }
                     else
                     {
@@ -252,19 +254,19 @@ namespace RalveZo.Revit.Sheets
 
 
             //Find where the Left border would be. Go back 1 iteration from above, and intersect with titleblock midpoint
-            if (i == 0)
+            if (i == 0 || leftCropBorderLine == null)
             { 
                 //Something went wrong, and we will not be able to properly find the correct Titleblock Sheet border width 
                 return;
             }
 
-            // The line at index i - 1 of the X-sorted list is taken as the left-hand border and
-            // extended to infinity so it can meet the bottom line.
+            // The last line crossed left of the centre, at index i - 1 of the X-sorted list, is taken
+            // as the left-hand border and extended to infinity so it can meet the bottom line.
             Curve rightCropBorderLine = verticalSegmentList[i - 1].Clone();
             rightCropBorderLine.MakeUnbound();
 
             // The same walk upward: the first horizontal line crossed at or above the centre is
-            // the top border, and index i - 1 below it is the bottom border.
+            // the top border, and the last one crossed below it (index i - 1) is the bottom border.
             var l2 = Line.CreateUnbound(tbMidpoint, XYZ.BasisY);
 
             i = 0;
@@ -278,7 +280,7 @@ namespace RalveZo.Revit.Sheets
                     //Determine if the intersection point is less than or greater than the mid point of the inclined line
                     if (intersectionResult2[0].XYZPoint.Y < vAvg)
                     {
-                        i++;
+                        i = horizontalSegmentList.IndexOf(borderLine) + 1;
                     }
                     else
                     {
@@ -289,7 +291,7 @@ namespace RalveZo.Revit.Sheets
                 }
             }
             
-            if (i == 0)
+            if (i == 0 || topCropBorderLine == null)
             {
                 //Something went wrong, and we will not be able to properly find the correct Titleblock Sheet border width 
                 return;
@@ -360,7 +362,7 @@ namespace RalveZo.Revit.Sheets
                         return null;
                     }
 
-                    ViewPlan viewToEdit = doc.GetElement(viewport.ViewId) as ViewPlan;
+                    View viewToEdit = doc.GetElement(viewport.ViewId) as View;
                     ElementId viewTemplate = viewToEdit.ViewTemplateId;
                     ElementId viewCropRegion = viewToEdit.get_Parameter(BuiltInParameter.VIEWER_VOLUME_OF_INTEREST_CROP).AsElementId();
                     int cropRegionVisible = viewToEdit.get_Parameter(BuiltInParameter.VIEWER_CROP_REGION_VISIBLE).AsInteger();
