@@ -106,7 +106,7 @@ namespace RalveZo.Revit.Views
 
         public static ViewSection AdjustElevationCropBoundaryToTopOfWall(ViewSection elevation, Wall wall)
         {
-            double level = (elevation.Document.GetElement(wall.LevelId) as Level).ProjectElevation
+            double level = (wall.Document.GetElement(wall.LevelId) as Level).ProjectElevation
                 + wall.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET).AsDouble();
             double height = wall.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM).AsDouble();
             double top = level + height;
@@ -115,17 +115,18 @@ namespace RalveZo.Revit.Views
         }
 
         /// <summary>
-        /// Every change in here is rolled back; the transaction only exists so inserts can be
-        /// deleted and a 3D view created for ray casting.
+        /// Must run inside an open transaction, like the other crop adjustments. Only the crop is
+        /// kept; the sub-transaction only exists so inserts can be deleted and a 3D view created for
+        /// ray casting, and is rolled back.
         /// </summary>
         public static ViewSection AdjustElevationCropBoundaryToTopOfWall(ViewSection elevation, Room r)
         {
             Document doc = elevation.Document;
 
             Wall closeWall = null;
-            using (Transaction t = new Transaction(doc))
+            using (SubTransaction t = new SubTransaction(doc))
             {
-                t.Start("SHOULD ROLLBACK");
+                t.Start();
 
                 SpatialElementBoundaryOptions boundaryOptions = new SpatialElementBoundaryOptions();
 
@@ -141,7 +142,8 @@ namespace RalveZo.Revit.Views
 
                     if (e is HostObject wall)
                         foreach (var id in wall.FindInserts(true, false, true, false))
-                            doc.Delete(id);
+                            if (doc.GetElement(id) != null)
+                                doc.Delete(id);
                 }
 
                 ElementCategoryFilter wallCat = new ElementCategoryFilter(BuiltInCategory.OST_Walls);
@@ -199,16 +201,17 @@ namespace RalveZo.Revit.Views
         }
 
         /// <summary>
-        /// topElevation stays at 1.0 when nothing is hit above, so the crop then runs from the
-        /// point's Z up to Z = 1.0.
+        /// Must run inside an open transaction; the 3D view for the ray cast is made in a
+        /// sub-transaction that is rolled back. topElevation stays at 1.0 when nothing is hit
+        /// above, so the crop then runs from the point's Z up to Z = 1.0.
         /// </summary>
         public static ViewSection AdjustElevationCropBoundaryToFloorRoofAbove(ViewSection elevation, XYZ originPt)
         {
             Document doc = elevation.Document;
             double topElevation = 1.0;
-            using (Transaction t = new Transaction(doc))
+            using (SubTransaction t = new SubTransaction(doc))
             {
-                t.Start("ROLL BACK");
+                t.Start();
 
                 View3D isoView = View3D.CreatePerspective(doc, ViewUtil.GetViewTypeIdByName(doc, "3D View"));
                 if (isoView == null)

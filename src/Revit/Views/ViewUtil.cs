@@ -20,10 +20,10 @@ namespace RalveZo.Revit.Views
             string value = name;
             while (existingNames.Contains(value))
             {
-                // The first collision appends " Copy0". After that, IncrementAlphanumString is
-                // applied until the name is free, for example "A", then "A Copy0", then the
-                // incremented form.
-                if (value.EndsWith(" Copy0"))
+                // The first collision appends " Copy0" (unless the name already ends with it). After
+                // that, IncrementAlphanumString is applied until the name is free, for example "A",
+                // then "A Copy0", then "A Copy1".
+                if (value != name || value.EndsWith(" Copy0"))
                 {
                     value = StringUtil.IncrementAlphanumString(value);
                 }
@@ -90,9 +90,8 @@ namespace RalveZo.Revit.Views
                 case ViewType.ThreeD:
                     viewTypeName = "3D View";
                     break;
-                // Detail views are mapped to the "Floor Plan" type name, the same as floor plans.
                 case ViewType.Detail:
-                    viewTypeName = "Floor Plan";
+                    viewTypeName = "Detail";
                     break;
                 case ViewType.AreaPlan:
                     viewTypeName = "Area Plan";
@@ -200,7 +199,7 @@ namespace RalveZo.Revit.Views
                 return null;
             }
 
-            Parameter sheetNumberParam = view.get_Parameter(BuiltInParameter.SHEET_NUMBER);
+            Parameter sheetNumberParam = view.get_Parameter(BuiltInParameter.VIEWPORT_SHEET_NUMBER);
 
             if (sheetNumberParam == null)
             {
