@@ -23,9 +23,8 @@ namespace RalveZo.Revit.UI
         {
             m_left = startX;
             m_top = startY;
-            // Bottom is taken as top minus height, which assumes an upward y axis for the
-            // rectangle.
-            m_bottom = m_top - height;
+            // Screen pixel y grows downward, so the bottom edge lies height below the top.
+            m_bottom = m_top + height;
             m_right = m_left + width;
         }
 
@@ -36,8 +35,10 @@ namespace RalveZo.Revit.UI
 
         public void SetupDockablePane(DockablePaneProviderData data, EditorInteractionType interactionType)
         {
-            // The window itself is handed to Revit as the pane's content.
-            data.FrameworkElement = this;
+            // A Window cannot be embedded, so its content is handed to Revit as the pane's content
+            // and taken out of the window, as an element can have only one parent.
+            data.FrameworkElement = (FrameworkElement)Content;
+            Content = null;
             data.EditorInteraction.InteractionType = interactionType;
             data.InitialState = new DockablePaneState
             {
