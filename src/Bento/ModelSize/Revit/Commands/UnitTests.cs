@@ -37,7 +37,9 @@ public class UnitTests : EvolveRevitCommand
         // Expected size is in decimal megabytes (bytes divided by 1,000,000), and must be within
         // 0.01 of the measured value.
         double expected = 18.58;
-        double actual = ModelSize.GetModelSize(Doc.Application.OpenDocumentFile(localNonWorksharedModel));
+        Document model = Doc.Application.OpenDocumentFile(localNonWorksharedModel);
+        double actual = ModelSize.GetModelSize(model);
+        model.Close(false);
         Assert.AreDoublesAlmostEqual(testName, expected, actual, 0.01);
     }
 
@@ -46,7 +48,9 @@ public class UnitTests : EvolveRevitCommand
     {
         string testName = "ModelSize_LocalWorkshared";
         double expected = 18.58;
-        double actual = ModelSize.GetModelSize(Doc.Application.OpenDocumentFile(localWorksharedModel));
+        Document model = Doc.Application.OpenDocumentFile(localWorksharedModel);
+        double actual = ModelSize.GetModelSize(model);
+        model.Close(false);
         Assert.AreDoublesAlmostEqual(testName, expected, actual, 0.01);
     }
 
