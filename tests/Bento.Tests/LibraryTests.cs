@@ -378,15 +378,18 @@ namespace Bento.Tests
             Assert.Equal("B", FilterNames(new FilterFactory(p, FilterEvaluator.Equals).ParseInputValue("Beta", p).BuildFilter(), elements));
         }
 
-        [Fact]
-        public void Filter_JsonRoundTripKeepsIntegerValue()
+        [Theory]
+        [InlineData(false, "2")]
+        [InlineData(true, "20")]
+        public void Filter_JsonRoundTripKeepsIntegerAndIdValues(bool id, string input)
         {
             var s = new TestSession();
-            var elements = ElementsWith(s.Doc, "Count", StorageType.Integer, null, 1, 2, 3);
+            var elements = id ? ElementsWith(s.Doc, "Count", StorageType.ElementId, null, new ElementId(10), new ElementId(20), new ElementId(30))
+                : ElementsWith(s.Doc, "Count", StorageType.Integer, null, 1, 2, 3);
             var p = elements[0].LookupParameter("Count");
             var settings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto };
 
-            var back = JsonConvert.DeserializeObject<IFilter>(JsonConvert.SerializeObject(new FilterFactory(p, FilterEvaluator.Equals).ParseInputValue("2", p).BuildFilter(), typeof(IFilter), settings), settings);
+            var back = JsonConvert.DeserializeObject<IFilter>(JsonConvert.SerializeObject(new FilterFactory(p, FilterEvaluator.Equals).ParseInputValue(input, p).BuildFilter(), typeof(IFilter), settings), settings);
 
             Assert.Equal("B", FilterNames(back, elements));
         }

@@ -10,6 +10,8 @@ namespace RalveZo.Common.Structs
             IntegerValue = id;
         }
 
-        public int IntegerValue { get; }
+        // Settable by the JSON reader, so a saved filter on an id reads back its value.
+        [Newtonsoft.Json.JsonProperty]
+        public int IntegerValue { get; private set; }
     }
 }
