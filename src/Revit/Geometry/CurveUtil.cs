@@ -293,8 +293,9 @@ namespace RalveZo.Revit.Geometry
                     // unbound, and always produces a Line.
                     Curve axis = testCurve.Clone();
                     axis.MakeUnbound();
-                    double min = sameCurves.Min(c => Math.Min(axis.Project(c.GetEndPoint(0)).Parameter, axis.Project(c.GetEndPoint(1)).Parameter));
-                    double max = sameCurves.Max(c => Math.Max(axis.Project(c.GetEndPoint(0)).Parameter, axis.Project(c.GetEndPoint(1)).Parameter));
+                    var ends = sameCurves.SelectMany(c => new[] { c.GetEndPoint(0), c.GetEndPoint(1) }).Select(p => axis.Project(p).Parameter).ToList();
+                    double min = ends.Min();
+                    double max = ends.Max();
                     testCurve = Line.CreateBound(axis.Evaluate(min, false), axis.Evaluate(max, false));
                 }
                 finalCurves.Add(testCurve);
