@@ -15,8 +15,8 @@ namespace RalveZo.Revit
         public static Material GetRevitMaterialByName(Document doc, string materialName)
         {
             // create parameter filter
-            ElementId categoryId = new ElementId(BuiltInParameter.MATERIAL_NAME);
-            ElementParameterFilter nameParamFilter = new ElementParameterFilter(new FilterStringRule(new ParameterValueProvider(categoryId), new FilterStringEquals(),
+            ElementId nameParameterId = new ElementId(BuiltInParameter.MATERIAL_NAME);
+            ElementParameterFilter nameParamFilter = new ElementParameterFilter(new FilterStringRule(new ParameterValueProvider(nameParameterId), new FilterStringEquals(),
                 materialName));
 
             // get for materials matching the filter

@@ -12,8 +12,8 @@ namespace RalveZo.Revit
         public static XYZ GetProjectBasePointXYZ(Document doc)
         {
             var baseCat = new ElementCategoryFilter(BuiltInCategory.OST_ProjectBasePoint);
-            FilteredElementCollector surveyPoints = new FilteredElementCollector(doc);
-            IList<Element> basePoints = surveyPoints.WherePasses(baseCat).ToElements();
+            FilteredElementCollector basePointCollector = new FilteredElementCollector(doc);
+            IList<Element> basePoints = basePointCollector.WherePasses(baseCat).ToElements();
             XYZ result = null;
 
             if (basePoints != null)

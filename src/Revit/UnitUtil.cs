@@ -63,9 +63,9 @@ namespace RalveZo.Revit
             }
 
             // Fallback for bare numbers, taken as inches; unparseable text gives NaN, as no length.
-            if (double.TryParse(size, out double val2))
+            if (double.TryParse(size, out double inches))
             {
-                return Common.Math.Math.InToFt(val2);
+                return Common.Math.Math.InToFt(inches);
             }
 
             return double.NaN;
@@ -87,9 +87,9 @@ namespace RalveZo.Revit
             }
 
             // Fallback for bare numbers, taken as feet; unparseable text gives NaN, as no length.
-            if (double.TryParse(size, out double val2))
+            if (double.TryParse(size, out double feet))
             {
-                return val2;
+                return feet;
             }
 
             return double.NaN;

@@ -16,13 +16,13 @@ namespace RalveZo.Revit.Annotations
 		{
 			var doc = view.Document;
 
-			var isTransactionOpen = !doc.IsModifiable;
+			var startsOwnTransaction = !doc.IsModifiable;
 			using (var t = new Transaction(doc, "Adding Dimensions"))
 			{
-				if (isTransactionOpen)
+				if (startsOwnTransaction)
 					t.Start();
 				doc.Create.NewDimension(view, dimLine, references);
-				if (isTransactionOpen)
+				if (startsOwnTransaction)
 					t.Commit();
 			}
 		}

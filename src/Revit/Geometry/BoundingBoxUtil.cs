@@ -98,11 +98,11 @@ namespace RalveZo.Revit.Geometry
         /// </summary>
         public static BoundingBoxXYZ MakeBoundingBoxFromElements(View v, IList<Element> elements)
         {
-            Element a = elements.FirstOrDefault();
-            IEnumerable<Element> b = elements.Skip(1);
-            BoundingBoxXYZ fullView = a.get_BoundingBox(v);
+            Element first = elements.FirstOrDefault();
+            IEnumerable<Element> rest = elements.Skip(1);
+            BoundingBoxXYZ fullView = first.get_BoundingBox(v);
 
-            foreach (Element ele in b)
+            foreach (Element ele in rest)
             {
                 fullView.ExpandToContain(ele.get_BoundingBox(v));
             }

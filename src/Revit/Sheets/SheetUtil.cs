@@ -136,15 +136,15 @@ namespace RalveZo.Revit.Sheets
             var ptMin = tbBB.Min;
             var ptMax = tbBB.Max;
 
-            // These are the max corner values, not sizes, because BoundingBoxUV takes (minU, minV,
-            // maxU, maxV). For example, an outline of (0,0)-(3,2) with borders L 0.2, B 0.1, R
+            // BoundingBoxUV takes the corners (minU, minV, maxU, maxV), so the borders move them
+            // inward. For example, an outline of (0,0)-(3,2) with borders L 0.2, B 0.1, R
             // 0.1, T 0.1 gives (0.2,0.1)-(2.9,1.9).
-            var boundingWidth = ptMax.U - rightBorder;
-            var boundingHeight = ptMax.V - topBorder;
+            var newPtMaxU = ptMax.U - rightBorder;
+            var newPtMaxV = ptMax.V - topBorder;
             var newPtMinU = ptMin.U + leftBorder;
             var newPtMinV = ptMin.V + bottomBorder;
 
-            return new BoundingBoxUV(newPtMinU, newPtMinV, boundingWidth, boundingHeight);
+            return new BoundingBoxUV(newPtMinU, newPtMinV, newPtMaxU, newPtMaxV);
         }
 
         
@@ -230,7 +230,7 @@ namespace RalveZo.Revit.Sheets
             // or right of the centre is kept as the right-hand border line.
             var l1 = Line.CreateUnbound(tbMidpoint, XYZ.BasisX);
             int i = 0;
-            Line leftCropBorderLine = null;
+            Line rightCropBorderLine = null;
             foreach (var borderLine in verticalSegmentList)
             {
                 IntersectionResultArray intersectionResult1;
@@ -245,8 +245,8 @@ namespace RalveZo.Revit.Sheets
                     }
                     else
                     {
-                        leftCropBorderLine = borderLine.Clone() as Line;
-                        leftCropBorderLine.MakeUnbound();
+                        rightCropBorderLine = borderLine.Clone() as Line;
+                        rightCropBorderLine.MakeUnbound();
                         break;
                     }
                 }
@@ -254,7 +254,7 @@ namespace RalveZo.Revit.Sheets
 
 
             //Find where the Left border would be. Go back 1 iteration from above, and intersect with titleblock midpoint
-            if (i == 0 || leftCropBorderLine == null)
+            if (i == 0 || rightCropBorderLine == null)
             { 
                 //Something went wrong, and we will not be able to properly find the correct Titleblock Sheet border width 
                 return;
@@ -262,8 +262,8 @@ namespace RalveZo.Revit.Sheets
 
             // The last line crossed left of the centre, at index i - 1 of the X-sorted list, is taken
             // as the left-hand border and extended to infinity so it can meet the bottom line.
-            Curve rightCropBorderLine = verticalSegmentList[i - 1].Clone();
-            rightCropBorderLine.MakeUnbound();
+            Curve leftCropBorderLine = verticalSegmentList[i - 1].Clone();
+            leftCropBorderLine.MakeUnbound();
 
             // The same walk upward: the first horizontal line crossed at or above the centre is
             // the top border, and the last one crossed below it (index i - 1) is the bottom border.
@@ -301,14 +301,14 @@ namespace RalveZo.Revit.Sheets
 
             XYZ topRight = null; //The intersection point is the spot where the right border comes together with the top border line
             IntersectionResultArray intersectionResult;
-            if (topCropBorderLine.Intersect(leftCropBorderLine, out intersectionResult) == SetComparisonResult.Overlap)
+            if (topCropBorderLine.Intersect(rightCropBorderLine, out intersectionResult) == SetComparisonResult.Overlap)
             {
                 topRight = intersectionResult[0].XYZPoint; //The first intersection
             }
 
             XYZ bottomLeft = null; //The intersection point is the spot where the left border comes together with the bottom border line
             IntersectionResultArray intersectionResult3;
-            if (bottomBorderLine.Intersect(rightCropBorderLine, out intersectionResult3) == SetComparisonResult.Overlap)
+            if (bottomBorderLine.Intersect(leftCropBorderLine, out intersectionResult3) == SetComparisonResult.Overlap)
             {
                 bottomLeft = intersectionResult3[0].XYZPoint; //The first intersection
             }
@@ -497,26 +497,26 @@ namespace RalveZo.Revit.Sheets
 
                         var deltaDrawing = deltaX * viewToEdit.Scale;
                         var vcrsm3 = viewToEdit.GetCropRegionShapeManager();
-                        var lines =
+                        var corners =
                             vcrsm3.GetCropShape()
                                 .First()
                                 .Select(c => c.GetEndPoint(0)); //CCW direction (start at lower left)
 
-                        var xMax = lines.Max(x => x.X);
+                        var xMax = corners.Max(x => x.X);
                         List<XYZ> updatedCorners = new List<XYZ>();
-                        foreach (XYZ line in lines)
+                        foreach (XYZ corner in corners)
                         {
                             // Corners at the maximum X within 1e-6 are the right edge. The loop is
                             // rebuilt from exactly four corners in their original order, so the
                             // crop shape must be a four-cornered loop.
-                            if (RalveZo.Common.Math.Math.IsAlmostEqual(line.X, xMax, 0.000001))
+                            if (RalveZo.Common.Math.Math.IsAlmostEqual(corner.X, xMax, 0.000001))
                             {
-                                var addPoint = new XYZ(line.X - deltaDrawing, line.Y, line.Z);
+                                var addPoint = new XYZ(corner.X - deltaDrawing, corner.Y, corner.Z);
                                 updatedCorners.Add(addPoint);
                             }
                             else
                             {
-                                updatedCorners.Add(line);
+                                updatedCorners.Add(corner);
                             }
                         }
 

@@ -122,14 +122,14 @@ namespace RalveZo.Revit.UI
         ///    if ( !SetParameterValueOrWarn( width_param, 123.0 ) ) return Failed;
         /// </summary>
         /// <param name="newParam">The new parameter object why the set operation failed</param>
-        /// <param name="oldParameter">The old type used when set the parameter</param>
+        /// <param name="inputValue">The value the set operation was given</param>
         /// <returns></returns>
-        public static bool ShowRevitParameterError(Parameter newParam, object oldParameter)
+        public static bool ShowRevitParameterError(Parameter newParam, object inputValue)
         {
             string pname = newParam.Definition.Name;
-            Type newParamType = oldParameter.GetType();
+            Type inputValueType = inputValue.GetType();
 
-            string msg = string.Format("Parameter {0} needs input of {1}. Input value was {2} of type {3}.", pname, newParam.StorageType, oldParameter, newParamType);
+            string msg = string.Format("Parameter {0} needs input of {1}. Input value was {2} of type {3}.", pname, newParam.StorageType, inputValue, inputValueType);
             ShowRevitDialogMessage("Parameter Not Set", "The input value to the parameter was not valid.", msg);
 
             return false;

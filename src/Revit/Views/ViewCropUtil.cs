@@ -162,12 +162,12 @@ namespace RalveZo.Revit.Views
 
                 // The ray starts 4 feet above the room point, so it runs above furniture and
                 // sill-level items, and looks along the elevation's view direction.
-                ReferenceWithContext r2 = new ReferenceIntersector(wallCat, FindReferenceTarget.Element, isoView)
+                ReferenceWithContext nearest = new ReferenceIntersector(wallCat, FindReferenceTarget.Element, isoView)
                                                                     .FindNearest((r.Location as LocationPoint).Point+new XYZ(0,0,4), elevation.ViewDirection);
 
-                if (r2 != null)
+                if (nearest != null)
                 {
-                    Reference wallRef = r2.GetReference();
+                    Reference wallRef = nearest.GetReference();
 
                     if (wallRef.LinkedElementId != ElementId.InvalidElementId)
                         closeWall = LinkUtil.GetElementFromLinkElement(doc, wallRef) as Wall;
@@ -226,11 +226,11 @@ namespace RalveZo.Revit.Views
 
                 // The ray starts half an inch above the point, so a floor face at that height is
                 // not taken as the one above.
-                ReferenceWithContext r2 = new ReferenceIntersector(new LogicalOrFilter(floorCategoryFilter, roofCategoryFilter), FindReferenceTarget.Face, isoView)
+                ReferenceWithContext nearest = new ReferenceIntersector(new LogicalOrFilter(floorCategoryFilter, roofCategoryFilter), FindReferenceTarget.Face, isoView)
                             .FindNearest(originPt + XYZ.BasisZ * RalveZo.Common.Math.Math.InToFt(0.5), XYZ.BasisZ);
-                if (r2 != null)
+                if (nearest != null)
                 {
-                    Reference floorRoofRef = r2.GetReference();
+                    Reference floorRoofRef = nearest.GetReference();
 
                     topElevation = floorRoofRef.GlobalPoint.Z;
                 }
@@ -314,8 +314,8 @@ namespace RalveZo.Revit.Views
 
             View3D isoView = View3D.CreatePerspective(doc, ViewUtil.GetViewTypeIdByName(doc, "3D View"));
 
-            // The ray starts at the view origin; the variable is a position, not a direction.
-            XYZ viewDir = elevation.Origin;
+            // The ray starts at the view origin.
+            XYZ viewOrigin = elevation.Origin;
             ElementCategoryFilter wallCat = new ElementCategoryFilter(BuiltInCategory.OST_Walls);
             ElementCategoryFilter windowCat = new ElementCategoryFilter(BuiltInCategory.OST_Windows);
             ElementCategoryFilter doorCat = new ElementCategoryFilter(BuiltInCategory.OST_Doors);
@@ -323,7 +323,7 @@ namespace RalveZo.Revit.Views
             // Doors and windows are included, so a hit on an opening still resolves to the host
             // wall.
             ReferenceWithContext nearest = new ReferenceIntersector(new LogicalOrFilter(new List<ElementFilter>() { wallCat, windowCat, doorCat }), FindReferenceTarget.Element, isoView)
-                            .FindNearest(viewDir, elevation.ViewDirection);
+                            .FindNearest(viewOrigin, elevation.ViewDirection);
 
             // The temporary 3D view is deleted on both return paths.
             if (nearest == null)

@@ -350,9 +350,9 @@ namespace RalveZo.Revit.Views
 
             IList<IList<Curve>> curvesByDirection = new List<IList<Curve>>();
 
-            foreach (Curve cloop in cropLoop)
+            foreach (Curve curve in cropLoop)
             {
-                XYZ curveDir = cloop.Direction();
+                XYZ curveDir = curve.Direction();
 
                 // Folds the curve direction into one quarter turn, rounded to 2 decimals so nearly
                 // parallel edges share a bucket. Angles above 45 degrees are mapped back by
@@ -366,13 +366,13 @@ namespace RalveZo.Revit.Views
                 if (rotURads.Contains(rotAngle))
                 {
                     var index = rotURads.IndexOf(rotAngle);
-                    curvesByDirection[index].Add(cloop);
+                    curvesByDirection[index].Add(curve);
                 }
                 else
                 {
                     rotURads.Add(rotAngle);
 
-                    curvesByDirection.Add(new List<Curve> { cloop });
+                    curvesByDirection.Add(new List<Curve> { curve });
                 }
             }
 
