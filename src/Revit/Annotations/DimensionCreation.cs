@@ -74,7 +74,7 @@ namespace RalveZo.Revit.Annotations
 						t.Start("Dimension Wall Height");
 					}
 
-					dim = doc.Create.NewDimension(v, line, faceRefDim, dimType as DimensionType);
+					dim = doc.Create.NewDimension(v, line, faceRefDim, dimType);
 					if (t.HasStarted())
 						t.Commit();
 				}

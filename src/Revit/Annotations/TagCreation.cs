@@ -40,7 +40,7 @@ namespace RalveZo.Revit.Annotations
 
 					}
 					t.Commit();
-					return newTag as Element;
+					return newTag;
 				}
 				catch (Exception e)
 				{

@@ -30,8 +30,7 @@ namespace RalveZo.Revit.Annotations
 			var collector = new FilteredElementCollector(doc);
 			// Throws when the document has no text note types. Which one counts as first depends
 			// on the collector order.
-			var id = collector.OfClass(typeof(TextNoteType)).ToElementIds().First();
-			return id;
+			return collector.OfClass(typeof(TextNoteType)).ToElementIds().First();
 		}
 	}
 }

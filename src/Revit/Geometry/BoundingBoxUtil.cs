@@ -50,8 +50,7 @@ namespace RalveZo.Revit.Geometry
             double ctMaxY = bbmax.Y - halfheight;
             double ctMaxZ = bbmax.Z - halfzHeight;
 
-            XYZ centerpt = new XYZ(ctMaxX, ctMaxY, ctMaxZ);
-            return centerpt;
+            return new XYZ(ctMaxX, ctMaxY, ctMaxZ);
         }
         /// <summary>
         /// returns the adjusted original bounding box to include the adjancancy of the original wall to new joined wall(s)

@@ -192,8 +192,7 @@ namespace RalveZo.Revit.Geometry
                 if (c.GetEndPoint(1).IsAlmostEqualTo(pt))
                 {
                     // Reversed so its start meets the previous end.
-                    Curve reverseC = c.CreateReversed();
-                    orderedCs.Add(reverseC);
+                    orderedCs.Add(c.CreateReversed());
                     continue;
                 }
                 unorderedCs.Enqueue(c);
@@ -321,7 +320,6 @@ namespace RalveZo.Revit.Geometry
             // T   T | t Z Syntax is "T ##,##". Draws a smooth quadratic curve from the current point to the point specified.
             // Z   z     Z Syntax is "z ".  Close the figure.
 
-            string output = "";
             StringBuilder sb = new StringBuilder();
             List<CurveLoop> lcl = new List<CurveLoop>(loops);
 
@@ -343,8 +341,7 @@ namespace RalveZo.Revit.Geometry
                 }
                 sb.Append("z ");
             }
-            output = sb.ToString();
-            return output;
+            return sb.ToString();
         }
     }
 }

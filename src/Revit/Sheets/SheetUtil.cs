@@ -37,8 +37,6 @@ namespace RalveZo.Revit.Sheets
 
         public static View GetViewByDetailNumber(string detailNumber, ViewSheet sheet)
         {
-            var doc = sheet.Document;
-
             // Uses an exact, case-sensitive match and returns the first view found, or null.
             return GetAllViewsOnSheet(sheet).FirstOrDefault(v => v.get_Parameter(BuiltInParameter.VIEWPORT_DETAIL_NUMBER).AsString() == detailNumber);
         }
@@ -121,9 +119,7 @@ namespace RalveZo.Revit.Sheets
             FamilyInstance tb = tbList.Single();
 
             // The box is taken in the sheet's coordinates.
-            BoundingBoxXYZ tbBoundingBox = tb.get_BoundingBox(sheet);
-
-            return tbBoundingBox;
+            return tb.get_BoundingBox(sheet);
         }
 
         public static BoundingBoxUV GetTitleblockDrawingArea(ViewSheet sheet)
@@ -449,7 +445,7 @@ namespace RalveZo.Revit.Sheets
                     // shape. The placement point moves by the unscaled offset, so the content
                     // keeps its sheet position.
                     XYZ boundOffsetXYZ = new XYZ(viewTitleOriginPosition.X - cropOrigin.X, viewTitleOriginPosition.Y - cropOrigin.Y, 0);
-                    var boundOffset = boundOffsetXYZ.Multiply((double)viewToEdit.Scale);
+                    var boundOffset = boundOffsetXYZ.Multiply(viewToEdit.Scale);
                     var elementTransform = Transform.CreateTranslation(boundOffset);
 
                     var translate2d = Transform.CreateTranslation(boundOffsetXYZ); //Use for 2D point of viewport later

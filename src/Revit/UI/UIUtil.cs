@@ -186,8 +186,7 @@ namespace RalveZo.Revit.UI
             double yratio = (double)(cursorPos.Y - rect.Bottom) / (rect.Top - rect.Bottom);
             XYZ zoomLowLeftCorner = corners[0];
             XYZ diag = corners[1] - zoomLowLeftCorner;
-            XYZ point = zoomLowLeftCorner + (xratio * diag.X * XYZ.BasisX) + (yratio * diag.Y * XYZ.BasisY);
-            return point;
+            return zoomLowLeftCorner + (xratio * diag.X * XYZ.BasisX) + (yratio * diag.Y * XYZ.BasisY);
         }
 
         /// <summary>

@@ -38,7 +38,7 @@ namespace RalveZo.Revit.ValueConverters
                                   System.Globalization.CultureInfo culture)
         {
             double feet = UnitUtil.ParseFeetFromFracInches((string)value);
-            return double.IsNaN(feet) ? DependencyProperty.UnsetValue : (object)feet;
+            return double.IsNaN(feet) ? DependencyProperty.UnsetValue : feet;
         }
     }
 }

@@ -92,7 +92,7 @@ namespace RalveZo.Revit.Views
             var paramFilter = new ElementParameterFilter(
                                               new FilterElementIdRule(
                                               new ParameterValueProvider(
-                                              new ElementId((int)BuiltInParameter.ID_PARAM)),
+                                              new ElementId(BuiltInParameter.ID_PARAM)),
                                               new FilterNumericEquals(),
                                               view.Id));
 

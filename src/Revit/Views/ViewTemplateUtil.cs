@@ -50,7 +50,7 @@ namespace RalveZo.Revit.Views
             return new ElementParameterFilter(
                            new FilterStringRule(
                              new ParameterValueProvider(
-                             new ElementId((int)BuiltInParameter.VIEW_NAME)),
+                             new ElementId(BuiltInParameter.VIEW_NAME)),
                              new FilterStringBeginsWith(),
                              beginsWith));
         }

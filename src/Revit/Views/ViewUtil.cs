@@ -284,11 +284,9 @@ namespace RalveZo.Revit.Views
         /// </summary>
         public static View3D Get3dView(Document doc)
         {
-            View3D v3d;
             if (doc.ActiveView is View3D)
             {
-                v3d = doc.ActiveView as View3D;
-                return v3d;
+                return doc.ActiveView as View3D;
             }
 
             FilteredElementCollector cViews = new FilteredElementCollector(doc);

@@ -81,9 +81,7 @@ namespace RalveZo.Revit.Application.Ribbon
 			// create or find the panel
 			var panels = uiApp.GetRibbonPanels(ribbonTabName).Where(rp => rp.Name == ribbonPanelName);
 			// ReSharper disable once MergeConditionalExpression
-			var panel = panels.Any() ? panels.FirstOrDefault() : uiApp.CreateRibbonPanel(ribbonTabName, ribbonPanelName);
-
-			return panel;
+			return panels.Any() ? panels.FirstOrDefault() : uiApp.CreateRibbonPanel(ribbonTabName, ribbonPanelName);
 		}
 
 		// ReSharper disable once SuggestBaseTypeForParameter
