@@ -14,7 +14,7 @@ namespace RalveZo.Revit.Annotations
 
 		/// <summary>
 		/// Guesses the model category name from the tag category name using three spellings.
-		/// Returns -1 cast to BuiltInCategory when none match.
+		/// Returns BuiltInCategory.INVALID when none match.
 		/// </summary>
 		public static BuiltInCategory GetCategoryFromTagCategory(Document document, BuiltInCategory tagCategory)
 		{
@@ -31,7 +31,7 @@ namespace RalveZo.Revit.Annotations
 
 			// A zero from FirstOrDefault means no category matched.
 			if (cat == 0)
-				return (BuiltInCategory) (-1);
+				return BuiltInCategory.INVALID;
 
 			return cat;
 		}
@@ -51,7 +51,7 @@ namespace RalveZo.Revit.Annotations
 				.FirstOrDefault(x => possibleNames.Contains(x.ToString()));
 
 			if (cat == 0)
-				return (BuiltInCategory)(-1);
+				return BuiltInCategory.INVALID;
 
 			return cat;
 		}

@@ -95,14 +95,14 @@ namespace RalveZo.Revit.UI
                 {
                     // Ids 1001 to 1004 are the task dialog's command link values; the result is
                     // mapped back below by the same offset.
-                    mainDialog.AddCommandLink((TaskDialogCommandLinkId)(1001 + i), choices[i]);
+                    mainDialog.AddCommandLink(TaskDialogCommandLinkId.CommandLink1 + i, choices[i]);
                 }
 
                 // display the dialog & compare the result to our choices 
                 TaskDialogResult result = mainDialog.Show();
                 for (int i = 0; i < 4; i++)
                 {
-                    if ((int)result == 1001 + i)
+                    if (result == TaskDialogResult.CommandLink1 + i)
                     {
                         // With fewer than four choices, no higher id can be returned, so indexing
                         // stays in range.

@@ -128,7 +128,7 @@ namespace RalveZo.Revit.Views
             foreach (View v in viewsToFilter)
             {
                 ElementId typeId = v.GetTypeId();
-                if (typeId.IntegerValue != -1)
+                if (typeId != ElementId.InvalidElementId)
                 {
                     string typeName = doc.GetElement(typeId).Name;
                     if (typeName.Contains(stringTypeNameShouldContain))
