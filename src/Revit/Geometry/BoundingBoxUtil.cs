@@ -50,8 +50,7 @@ namespace RalveZo.Revit.Geometry
             double ctMaxY = bbmax.Y - halfheight;
             double ctMaxZ = bbmax.Z - halfzHeight;
 
-            XYZ centerpt = new XYZ(ctMaxX, ctMaxY, ctMaxZ);
-            return centerpt;
+            return new XYZ(ctMaxX, ctMaxY, ctMaxZ);
         }
         /// <summary>
         /// returns the adjusted original bounding box to include the adjancancy of the original wall to new joined wall(s)
@@ -98,11 +97,11 @@ namespace RalveZo.Revit.Geometry
         /// </summary>
         public static BoundingBoxXYZ MakeBoundingBoxFromElements(View v, IList<Element> elements)
         {
-            Element a = elements.FirstOrDefault();
-            IEnumerable<Element> b = elements.Skip(1);
-            BoundingBoxXYZ fullView = a.get_BoundingBox(v);
+            Element first = elements.FirstOrDefault();
+            IEnumerable<Element> rest = elements.Skip(1);
+            BoundingBoxXYZ fullView = first.get_BoundingBox(v);
 
-            foreach (Element ele in b)
+            foreach (Element ele in rest)
             {
                 fullView.ExpandToContain(ele.get_BoundingBox(v));
             }

@@ -95,14 +95,14 @@ namespace RalveZo.Revit.UI
                 {
                     // Ids 1001 to 1004 are the task dialog's command link values; the result is
                     // mapped back below by the same offset.
-                    mainDialog.AddCommandLink((TaskDialogCommandLinkId)(1001 + i), choices[i]);
+                    mainDialog.AddCommandLink(TaskDialogCommandLinkId.CommandLink1 + i, choices[i]);
                 }
 
                 // display the dialog & compare the result to our choices 
                 TaskDialogResult result = mainDialog.Show();
                 for (int i = 0; i < 4; i++)
                 {
-                    if ((int)result == 1001 + i)
+                    if (result == TaskDialogResult.CommandLink1 + i)
                     {
                         // With fewer than four choices, no higher id can be returned, so indexing
                         // stays in range.
@@ -122,14 +122,14 @@ namespace RalveZo.Revit.UI
         ///    if ( !SetParameterValueOrWarn( width_param, 123.0 ) ) return Failed;
         /// </summary>
         /// <param name="newParam">The new parameter object why the set operation failed</param>
-        /// <param name="oldParameter">The old type used when set the parameter</param>
+        /// <param name="inputValue">The value the set operation was given</param>
         /// <returns></returns>
-        public static bool ShowRevitParameterError(Parameter newParam, object oldParameter)
+        public static bool ShowRevitParameterError(Parameter newParam, object inputValue)
         {
             string pname = newParam.Definition.Name;
-            Type newParamType = oldParameter.GetType();
+            Type inputValueType = inputValue.GetType();
 
-            string msg = string.Format("Parameter {0} needs input of {1}. Input value was {2} of type {3}.", pname, newParam.StorageType, oldParameter, newParamType);
+            string msg = string.Format("Parameter {0} needs input of {1}. Input value was {2} of type {3}.", pname, newParam.StorageType, inputValue, inputValueType);
             ShowRevitDialogMessage("Parameter Not Set", "The input value to the parameter was not valid.", msg);
 
             return false;
@@ -186,8 +186,7 @@ namespace RalveZo.Revit.UI
             double yratio = (double)(cursorPos.Y - rect.Bottom) / (rect.Top - rect.Bottom);
             XYZ zoomLowLeftCorner = corners[0];
             XYZ diag = corners[1] - zoomLowLeftCorner;
-            XYZ point = zoomLowLeftCorner + (xratio * diag.X * XYZ.BasisX) + (yratio * diag.Y * XYZ.BasisY);
-            return point;
+            return zoomLowLeftCorner + (xratio * diag.X * XYZ.BasisX) + (yratio * diag.Y * XYZ.BasisY);
         }
 
         /// <summary>

@@ -128,7 +128,7 @@ namespace RalveZo.Revit.Views
             foreach (View v in viewsToFilter)
             {
                 ElementId typeId = v.GetTypeId();
-                if (typeId.IntegerValue != -1)
+                if (typeId != ElementId.InvalidElementId)
                 {
                     string typeName = doc.GetElement(typeId).Name;
                     if (typeName.Contains(stringTypeNameShouldContain))
@@ -284,11 +284,9 @@ namespace RalveZo.Revit.Views
         /// </summary>
         public static View3D Get3dView(Document doc)
         {
-            View3D v3d;
             if (doc.ActiveView is View3D)
             {
-                v3d = doc.ActiveView as View3D;
-                return v3d;
+                return doc.ActiveView as View3D;
             }
 
             FilteredElementCollector cViews = new FilteredElementCollector(doc);
@@ -350,9 +348,9 @@ namespace RalveZo.Revit.Views
 
             IList<IList<Curve>> curvesByDirection = new List<IList<Curve>>();
 
-            foreach (Curve cloop in cropLoop)
+            foreach (Curve curve in cropLoop)
             {
-                XYZ curveDir = cloop.Direction();
+                XYZ curveDir = curve.Direction();
 
                 // Folds the curve direction into one quarter turn, rounded to 2 decimals so nearly
                 // parallel edges share a bucket. Angles above 45 degrees are mapped back by
@@ -366,13 +364,13 @@ namespace RalveZo.Revit.Views
                 if (rotURads.Contains(rotAngle))
                 {
                     var index = rotURads.IndexOf(rotAngle);
-                    curvesByDirection[index].Add(cloop);
+                    curvesByDirection[index].Add(curve);
                 }
                 else
                 {
                     rotURads.Add(rotAngle);
 
-                    curvesByDirection.Add(new List<Curve> { cloop });
+                    curvesByDirection.Add(new List<Curve> { curve });
                 }
             }
 
