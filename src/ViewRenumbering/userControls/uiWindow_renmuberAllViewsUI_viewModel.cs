@@ -53,9 +53,9 @@ namespace ViewRenumbering.userControls
                     return;
                 }
 
-                bool doesHaveLeaderOrAlphanumChar = StringUtil.DoesStringHaveAnyAlphanumChars(value);
+                bool doesHaveAlphanumChar = StringUtil.DoesStringHaveAnyAlphanumChars(value);
 
-                if (doesHaveLeaderOrAlphanumChar)
+                if (doesHaveAlphanumChar)
                 {
                     newDetailNumber = value;
                 }
