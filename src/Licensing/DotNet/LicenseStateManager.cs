@@ -47,13 +47,11 @@ namespace RalveZo.Licensing.DotNet
                 var windowInteropHelper = new WindowInteropHelper(authWindow);
                 windowInteropHelper.Owner = OwnerWindowHandle;
                 authWindow.ShowDialog();
-                var result = authWindow.AuthActionResult;
-                return result;
+                return authWindow.AuthActionResult;
             }
             catch (Exception ex)
             {
-                var result = Result<AuthAction>.CreateFailedResult("Failed to log in with customer portal: " + ex.Message);
-                return result;
+                return Result<AuthAction>.CreateFailedResult("Failed to log in with customer portal: " + ex.Message);
             }
         }
 
@@ -96,8 +94,7 @@ namespace RalveZo.Licensing.DotNet
             }
             catch (Exception ex)
             {
-                var result = Result<AuthAction>.CreateFailedResult(ex.Message);
-                return result;
+                return Result<AuthAction>.CreateFailedResult(ex.Message);
             }
         }
 
