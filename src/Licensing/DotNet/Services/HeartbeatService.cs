@@ -102,8 +102,8 @@ namespace RalveZo.Licensing.DotNet.Services
                 var url = baseUri + "/api/v2/sessions/end";
                 using (var httpClient = new HttpClient())
                 {
-                    var heartbeatRequest = new { session_id = currentUser?.session.session_id };
-                    var requestBody = JsonConvert.SerializeObject(heartbeatRequest);
+                    var endSessionRequest = new { session_id = currentUser?.session.session_id };
+                    var requestBody = JsonConvert.SerializeObject(endSessionRequest);
                     var content = new StringContent(requestBody, Encoding.UTF8, "application/json");
                     var request = new HttpRequestMessage(HttpMethod.Post, url)
                     {

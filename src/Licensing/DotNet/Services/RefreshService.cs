@@ -74,14 +74,14 @@ namespace RalveZo.Licensing.DotNet.Services
                     return false;
                 }
 
-                var newAccessToken = JsonConvert.DeserializeObject<ChaosAuthToken>(responseBody);
+                var newToken = JsonConvert.DeserializeObject<ChaosAuthToken>(responseBody);
                 // Only the token is replaced; session and entitlement are kept.
                 if (currentUser == null)
                 {
                     return false;
                 }
 
-                currentUser.token = newAccessToken;
+                currentUser.token = newToken;
                 return true;
             }
             catch (Exception)
