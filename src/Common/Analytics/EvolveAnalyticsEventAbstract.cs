@@ -62,9 +62,8 @@ namespace RalveZo.Common.Analytics
         /// </summary>
         private string FindAndReplaceStrings(string inputString, string strToReplace, string srtNew)
         {
-            var getStringArray = inputString.Split(new[] { strToReplace }, StringSplitOptions.None).ToList();
-            var newString = string.Join(srtNew, getStringArray);
-            return newString;
+            var stringParts = inputString.Split(new[] { strToReplace }, StringSplitOptions.None).ToList();
+            return string.Join(srtNew, stringParts);
         }
     }
 }
