@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Collections.Generic;
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
