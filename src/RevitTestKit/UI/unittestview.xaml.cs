@@ -80,11 +80,11 @@ namespace RalveZo.RevitTestKit.UI
                 }
                 else if (Assertions.Where(x => x.Pass == true).Count() != Assertions.Count())
                 {
-                    return Color.FromRgb(255, 192, 203);
+                    return Colors.Pink;
                 }
                 else
                 {
-                    return Color.FromRgb(144, 238, 144);
+                    return Colors.LightGreen;
                 }
             }
         }
