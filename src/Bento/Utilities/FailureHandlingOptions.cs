@@ -74,13 +74,13 @@ namespace RalveZo.Bento.Utilities
                                 {
                                     // When the default resolution is not permitted, every other
                                     // type is tried in enum order except the current one, Default,
-                                    // Invalid and 100000.
+                                    // Invalid and Others.
                                     var resolutionsToTry = System.Enum.GetValues(typeof(Autodesk.Revit.DB.FailureResolutionType))
                                                        .Cast<Autodesk.Revit.DB.FailureResolutionType>()
                                                        .Where(f => f != failureMessageAccessor.GetCurrentResolutionType()
                                                                    && f != Autodesk.Revit.DB.FailureResolutionType.Default
                                                                    && f != Autodesk.Revit.DB.FailureResolutionType.Invalid
-                                                                   && (int)f != 100000);
+                                                                   && f != Autodesk.Revit.DB.FailureResolutionType.Others);
 
                                     bool ok = false;
 
