@@ -109,7 +109,7 @@ public class Utilities
             {
                 var view = viewListToGroup[i];
                 var uiview = uiViewListToClose[i];
-                var viewId = ((Autodesk.Revit.DB.Element)view).Id;
+                var viewId = view.Id;
 
                 try
                 {

@@ -244,8 +244,8 @@ namespace RalveZo.Bento.Revit
         /// null when no document is open.
         /// </summary>
         public UIDocument CurrentUIDocument => UiApp.ActiveUIDocument;
-        public Document CurrentDocument => CurrentUIDocument?.Document ?? null;
-        public View CurrentActiveView => CurrentUIDocument?.ActiveView ?? null;
+        public Document CurrentDocument => CurrentUIDocument?.Document;
+        public View CurrentActiveView => CurrentUIDocument?.ActiveView;
 
         public IntPtr RevitWindowHandle { get; }
 
