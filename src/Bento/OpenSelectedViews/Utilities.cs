@@ -58,8 +58,8 @@ public class Utilities
         var selectedIds = selectedViews.Select(view => view.Id).ToList();
         var selectedDetails = string.Join(Environment.NewLine, selectedNames);
 
-        var unselectedViews = preOpenedUIViews.Select(uiview => doc.GetElement(uiview.ViewId) as Autodesk.Revit.DB.View).ToList();
-        var unselectedIds = preOpenedUIViews.Select(uiview => doc.GetElement(uiview.ViewId).Id).ToList();
+        var preOpenedViews = preOpenedUIViews.Select(uiview => doc.GetElement(uiview.ViewId) as Autodesk.Revit.DB.View).ToList();
+        var preOpenedIds = preOpenedUIViews.Select(uiview => doc.GetElement(uiview.ViewId).Id).ToList();
 
         // Indexing [0] throws when nothing is selected; callers must pass at least one view.
         uiDoc.ActiveView = selectedViews[0];

@@ -163,7 +163,7 @@ namespace RalveZo.Bento.Revit
             RibbonHelper.AddSplitButton(uiApp, openButtons, "Open Selected Views","Open Selected Views", BentoStaticRefs.BentoRibbonPanelName_Tools, "RalveZo");
 
             // Model Size
-            List<RibbonButton> ModelSize = new List<RibbonButton>()
+            List<RibbonButton> modelSizeButtons = new List<RibbonButton>()
             {
                 new RibbonButton<Bento.ModelSize.Revit.Commands.ModelSize>()
                 {
@@ -173,10 +173,10 @@ namespace RalveZo.Bento.Revit
                               $" Shows the actual file size, not the 'bloated' size shown on BIM 360.",
                 },
             };
-            RibbonHelper.AddButtons(uiApp, ModelSize, BentoStaticRefs.BentoRibbonPanelName_Tools, "RalveZo");
+            RibbonHelper.AddButtons(uiApp, modelSizeButtons, BentoStaticRefs.BentoRibbonPanelName_Tools, "RalveZo");
 
             // Ceiling Generator
-            List<RibbonButton> CeilingGenerator = new List<RibbonButton>()
+            List<RibbonButton> ceilingGeneratorButtons = new List<RibbonButton>()
             {
                 new RibbonButton<Bento.CeilingGenerator.Revit.Commands.CreateCeilingsFromRooms>()
                 {
@@ -184,7 +184,7 @@ namespace RalveZo.Bento.Revit
                     Tooltip = $"Generate ceilings for selected rooms.",
                 },
             };
-            RibbonHelper.AddButtons(uiApp, CeilingGenerator, BentoStaticRefs.BentoRibbonPanelName_Tools, "RalveZo");
+            RibbonHelper.AddButtons(uiApp, ceilingGeneratorButtons, BentoStaticRefs.BentoRibbonPanelName_Tools, "RalveZo");
 
             // About Button
             List<RibbonButton> aboutButtons = new List<RibbonButton>()

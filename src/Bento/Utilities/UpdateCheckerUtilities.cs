@@ -42,9 +42,9 @@ namespace RalveZo.Bento.Utilities
         {
             try
             {
-                var tempStrings = versionNumberString.Split('.');
+                var versionParts = versionNumberString.Split('.');
                 // Exactly four parts are required, so "1.2.3" and "1.2.3.4.5" both fail.
-                if(tempStrings.Length != 4)
+                if(versionParts.Length != 4)
                 {
                     parsedVersionNumber = null;
                     return false;
@@ -52,11 +52,11 @@ namespace RalveZo.Bento.Utilities
 
                 List< int > nums = new List<int>();
 
-                foreach (var item in tempStrings)
+                foreach (var item in versionParts)
                 {
-                    if(int.TryParse(item, out int modelNum))
+                    if(int.TryParse(item, out int partNumber))
                     {
-                        nums.Add(modelNum);
+                        nums.Add(partNumber);
                     }
                     else
                     {

@@ -139,7 +139,7 @@ namespace RalveZo.Bento.CeilingGenerator.UI.ViewModels
             // The command parameter is expected to be the list of selected grid items; it is cast
             // to IList and each item to RoomWrapper.
             GetSelectedRoomsAndCloseCommand = new RelayCommand(selectedRooms => GetSelectedRoomsAndClose(selectedRooms));
-            LaunchEvolveWebsiteCommand = new RelayCommand(selectedRooms => LaunchEvolveWebsite());
+            LaunchEvolveWebsiteCommand = new RelayCommand(parameter => LaunchEvolveWebsite());
         }
 
         private void UpdateFilteredRoomList(CollectionViewSource filteredRoomList)

@@ -39,7 +39,7 @@ namespace RalveZo.Bento.OpenSelectedViews.Revit.Commands
                 List<UIView> preOpenedViewsInDoc = Utilities.GetPreOpenedViewsInDoc(uiDoc);
                 // These two lists are built but not read below.
                 var preOpenedViewIds = preOpenedViewsInDoc.Select((x) => doc.GetElement(x.ViewId).Id).ToList();
-                var preOpenedViewNames = preOpenedViewsInDoc.Select((x) => doc.GetElement(x.ViewId)).ToList();
+                var preOpenedViews = preOpenedViewsInDoc.Select((x) => doc.GetElement(x.ViewId)).ToList();
 
                 var preOpenedUnselectedViews = new List<View>();
                 var preOpenedUnselecetedUiViews = new List<UIView>();

@@ -39,14 +39,14 @@ namespace RalveZo.Bento.PointCloudTools.Revit.Commands
                         t.Start(transactionName);
 
                         // Cache the current state so it can be compared after toggling.
-                        var cachedVisible = view.ArePointCloudsHidden;
+                        var cachedHidden = view.ArePointCloudsHidden;
 
                         // When a view template controls this setting, the assignment leaves the
                         // value unchanged, which the next check detects.
                         view.ArePointCloudsHidden = !view.ArePointCloudsHidden;
 
                         //if visibility didn't change, then it is locked by a view template and should try to remove from template.
-                        if (view.ArePointCloudsHidden == cachedVisible)
+                        if (view.ArePointCloudsHidden == cachedHidden)
                         {
                             // Temporary view properties let the view override its template without
                             // editing the template itself.

@@ -58,8 +58,8 @@ namespace RalveZo.Bento.RenumberViews.Revit.Commands {
                     showSheetError(sheetError);
                     return;
                 }
-                var ui_view_instance = StaticRefs.windowTitle + "Enter Starting Detail Number";
-                var view = new ViewRenumbering.userControls.uiWindow_renmuberAllViewsUI_view(ui_view_instance, sheetToRenumber);
+                var windowTitle = StaticRefs.windowTitle + "Enter Starting Detail Number";
+                var view = new ViewRenumbering.userControls.uiWindow_renmuberAllViewsUI_view(windowTitle, sheetToRenumber);
                 view.ShowDialog();
                 var viewModel = view.DataContext as ViewRenumbering.userControls.uiWindow_renmuberAllViewsUI_viewModel;
                 // A null or empty starting number is treated as a cancelled dialog, and the
